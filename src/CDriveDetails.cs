@@ -1726,7 +1726,7 @@ namespace ObtaRa
                         addSummaryRow(NUM_OF_CURRENT_CYLINDERS, -1, 15, 12, WORD108_15_12, strTemp);
                         ushort w108 = BitConverter.ToUInt16(g_pAdapterModelId, WWN1);
                         ushort w109 = BitConverter.ToUInt16(g_pAdapterModelId, WWN2);
-                        ushort upper = (ushort)((w108 & 0x0fff) << 12);
+                        uint upper = (uint)((w108 & 0x0fff) << 12);
                         ushort lower = (ushort)((w109 & 0xfff0) >> 4);
                         uint w108_109 = (uint)(upper | lower);
                         strTemp = String.Format("0x{0:X}", w108_109);

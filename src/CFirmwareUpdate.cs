@@ -948,9 +948,7 @@ namespace ObtaRa
                     }
 					catch (Exception)
                     {
-                        // If the call throws, result is still 0 here, so this shows error 0. The
-                        // check below then treats the step as successful.
-                        m_dashboard.getErrorsInstance().show(result);
+                        result = (int)NativeMethods.FENLAVAN_UTIL_STATUS.FENLAVAN_UTIL_STATUS_FAILED;
                     }
 					if (result != 0)
                     {
@@ -972,7 +970,7 @@ namespace ObtaRa
             }
 			catch (Exception)
             {
-                m_dashboard.getErrorsInstance().show(result);
+                result = (int)NativeMethods.FENLAVAN_UTIL_STATUS.FENLAVAN_UTIL_STATUS_FAILED;
             }
 			if (result != 0)
             {		
@@ -1004,7 +1002,7 @@ namespace ObtaRa
             }
 			catch (Exception)
             {
-                m_dashboard.getErrorsInstance().show(result);
+                result = (int)NativeMethods.FENLAVAN_UTIL_STATUS.FENLAVAN_UTIL_STATUS_FAILED;
             }
 			if (result != 0)
             {
@@ -1024,7 +1022,7 @@ namespace ObtaRa
             }
 			catch (Exception)
             {
-                m_dashboard.getErrorsInstance().show(result);
+                result = (int)NativeMethods.FENLAVAN_UTIL_STATUS.FENLAVAN_UTIL_STATUS_FAILED;
             }
 			if (result != 0)
 				showLightBox(mUpdateStatus.update_medialess_failed);
@@ -1111,7 +1109,7 @@ namespace ObtaRa
             }
 			catch (Exception)
             {
-                m_dashboard.getErrorsInstance().show(result);
+                result = (int)NativeMethods.FENLAVAN_UTIL_STATUS.FENLAVAN_UTIL_STATUS_FAILED;
             }
 			if (result != 0)
             {

@@ -252,9 +252,7 @@ namespace ObtaRa
             }
             catch (Exception)
             {
-                // Any exception while building the page shows an error using the system-drive
-                // flag, which is 0 if the failure came before that flag was read.
-                m_dashboard.getErrorsInstance().show(IsSystemDrive);
+                m_dashboard.getErrorsInstance().show((int)NativeMethods.FENLAVAN_UTIL_STATUS.FENLAVAN_UTIL_STATUS_FAILED);
             }
 
         }
@@ -294,9 +292,7 @@ namespace ObtaRa
             }
             catch (Exception)
             {
-                // On an exception ret is still 0, so after this error the code goes on to show the
-                // success message.
-                m_dashboard.getErrorsInstance().show(ret);
+                ret = (int)NativeMethods.FENLAVAN_UTIL_STATUS.FENLAVAN_UTIL_STATUS_FAILED;
             }
 
             // Keeps the progress bar running for another 15 seconds after the erase call returns,
@@ -414,9 +410,8 @@ namespace ObtaRa
             }
             catch (Exception)
             {
-                // On an exception ret stays 0, so the success box is shown after the error.
                 m_sanitize_usb = false;
-                m_dashboard.getErrorsInstance().show(ret);
+                ret = (int)NativeMethods.FENLAVAN_UTIL_STATUS.FENLAVAN_UTIL_STATUS_FAILED;
             }
 
             if (ret != 0)

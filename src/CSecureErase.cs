@@ -311,9 +311,7 @@ namespace ObtaRa
             }
             catch (Exception)
             {
-                // iStep is never changed from 0, so any failure while building the page reports
-                // error code 0.
-                m_dashboard.getErrorsInstance().show(iStep);
+                m_dashboard.getErrorsInstance().show((int)NativeMethods.FENLAVAN_UTIL_STATUS.FENLAVAN_UTIL_STATUS_FAILED);
             }
         }
         #endregion
@@ -367,9 +365,7 @@ namespace ObtaRa
             }
             catch (Exception)
             {
-                // iRet is still 0 if SecureErase threw, so the error shown uses code 0. The code
-                // then goes on to wait, and it also shows the success lightbox.
-                m_dashboard.getErrorsInstance().show(iRet);
+                iRet = (int)NativeMethods.FENLAVAN_UTIL_STATUS.FENLAVAN_UTIL_STATUS_FAILED;
             }
 
             // Fixed 15 second pause after the erase call returns. The flag stays true until this
@@ -531,7 +527,7 @@ namespace ObtaRa
                 // Cleared early on an exception. The unconditional clear at the end of the method
                 // also covers the normal path.
                 m_secure_erase_usb = false;
-                m_dashboard.getErrorsInstance().show(iRet);
+                iRet = (int)NativeMethods.FENLAVAN_UTIL_STATUS.FENLAVAN_UTIL_STATUS_FAILED;
             }                        
 
             if (iRet != 0)

@@ -53,7 +53,7 @@ namespace ObtaRa
         /// value.
         /// </summary>
         private const string m_manual_trim_last_run = "MTLR_";
-        private const string m_auto_trim_last_run = "ATLR_";
+        public const string m_auto_trim_last_run = "ATLR_";
 
 
         #endregion
@@ -89,7 +89,7 @@ namespace ObtaRa
         /// </summary>
         private void isTrimEnable(bool isFromUser)
         {
-            System.Threading.Thread getTrimStatusThread = new System.Threading.Thread(() => isTrimEnableThread(false));
+            System.Threading.Thread getTrimStatusThread = new System.Threading.Thread(() => isTrimEnableThread(isFromUser));
 
             getTrimStatusThread.Start();
         }
@@ -421,10 +421,10 @@ namespace ObtaRa
 
                 if (!runAuto)
                 {
-                    TaskScheduler.ITaskFolder taskFolder = scheduleManager.GetFolder(TASK_FOLDER_PATH);
+                    TaskScheduler.ITaskFolder rootFolder = scheduleManager.GetFolder(TASK_FOLDER_PATH);
                     // Any COM failure here goes to the outer catch before the registry value is
                     // written.
-                    taskFolder.DeleteTask(taskName, 0);
+                    rootFolder.DeleteTask(taskName, 0);
                     //task status is written in two functions 
                     m_dashboard.getRegHelperInstance().SetValueKey(REG_KEY_SCHEDULE_TRIM_FREQUENCY + serialNum, "none");
                     // Redraws the page so the panel shows the schedule as removed.
@@ -665,7 +665,6 @@ namespace ObtaRa
                 {
                     select = select.Replace("<SELECTED/>", "");
                 }
-                select = select.Replace("<SELECTED/>", "selected");
                 result += select;
 
                 select = m_frequency_item;
