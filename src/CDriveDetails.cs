@@ -1220,14 +1220,15 @@ namespace ObtaRa
                 }
                 // Modes 0 to 2 come from word 63 itself. Higher multiword DMA modes are reported
                 // only through bits 11:9 of the CompactFlash word 163, compared after shifting the
-                // mode value by 9. If neither matches, strTemp keeps the supported-mode list built
-                // above.
+                // mode value by 9. If neither matches, no multiword DMA mode is active.
                 if (i <= DMA_MODE_2_SUPPORTED_BIT)
                     strTemp = Convert.ToString(i);
                 else if ((BitConverter.ToUInt16(g_pAdapterModelId, CF_ADVANCED_IDE) & ADV_CURRENT_DMA_MODE_MASK) == (DMA_MODE_3_SELECTED_VALUE << 9))
                     strTemp = "3";
                 else if ((BitConverter.ToUInt16(g_pAdapterModelId, CF_ADVANCED_IDE) & ADV_CURRENT_DMA_MODE_MASK) == (DMA_MODE_4_SELECTED_VALUE << 9))
                     strTemp = "4";
+                else
+                    strTemp = VALUE_NONE;
 
                 addSummaryRow(DMA_ACTIVE, strTemp);
 
@@ -1858,26 +1859,26 @@ namespace ObtaRa
                         {
                             data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_FEATURES_SUPPORTED) & (1 << NON_0_BUFFER_OFFSETS_SUPPORTED_BIT))
                                         >> NON_0_BUFFER_OFFSETS_SUPPORTED_BIT);
-                            strTemp = Convert.ToString(sv_enabled[(int)data]);
+                            strTemp = Convert.ToString(sv_supported[(int)data]);
                             addSummaryRow(78, -1, NON_0_BUFFER_OFFSETS_SUPPORTED_BIT, -1, WORD78_1, strTemp);
                             data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_FEATURES_SUPPORTED) & (1 << DMA_SETUP_AUTO_SUPPORTED_BIT))
                                         >> DMA_SETUP_AUTO_SUPPORTED_BIT);
-                            strTemp = Convert.ToString(sv_enabled[(int)data]);
+                            strTemp = Convert.ToString(sv_supported[(int)data]);
                             addSummaryRow(78, -1, DMA_SETUP_AUTO_SUPPORTED_BIT, -1, WORD78_2, strTemp);
                             data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_FEATURES_SUPPORTED) & (1 << IN_ORDER_DATA_SUPPORTED_BIT))
                                         >> IN_ORDER_DATA_SUPPORTED_BIT);
-                            strTemp = Convert.ToString(sv_enabled[(int)data]);
+                            strTemp = Convert.ToString(sv_supported[(int)data]);
                             addSummaryRow(78, -1, IN_ORDER_DATA_SUPPORTED_BIT, -1, WORD78_4, strTemp);
                         }
                         data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_FEATURES_SUPPORTED) & (1 << DIPM_SUPPORTED_BIT)) >> DIPM_SUPPORTED_BIT);
-                        strTemp = Convert.ToString(sv_enabled[(int)data]);
+                        strTemp = Convert.ToString(sv_supported[(int)data]);
                         addSummaryRow(78, -1, DIPM_SUPPORTED_BIT, -1, WORD78_3, strTemp);
                         data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_FEATURES_SUPPORTED) & (1 << SSP_SUPPORTED_BIT)) >> SSP_SUPPORTED_BIT);
-                        strTemp = Convert.ToString(sv_enabled[(int)data]);
+                        strTemp = Convert.ToString(sv_supported[(int)data]);
                         addSummaryRow(78, -1, SSP_SUPPORTED_BIT, -1, WORD78_6, strTemp);
                         data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_FEATURES_SUPPORTED) & (1 << PHYSLP_SUPPORTED_BIT))
                                     >> PHYSLP_SUPPORTED_BIT);
-                        strTemp = Convert.ToString(sv_enabled[(int)data]);
+                        strTemp = Convert.ToString(sv_supported[(int)data]);
                         addSummaryRow(78, -1, PHYSLP_SUPPORTED_BIT, -1, WORD78_8, strTemp);
 
                         addSummaryGroup(GROUP_SATA_FEATURESENABLED);
@@ -1885,31 +1886,31 @@ namespace ObtaRa
                         {
                             data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_FEATURES_ENABLED) & (1 << NON_0_BUFFER_OFFSETS_ENABLED_BIT)) 
                                         >> NON_0_BUFFER_OFFSETS_ENABLED_BIT);
-                            strTemp = Convert.ToString(sv_supported[(int)data]);
+                            strTemp = Convert.ToString(sv_enabled[(int)data]);
                             addSummaryRow(79, -1, NON_0_BUFFER_OFFSETS_ENABLED_BIT, -1, WORD78_1, strTemp);
                             data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_FEATURES_ENABLED) & (1 << DMA_SETUP_AUTO_ENABLED_BIT))
                                         >> DMA_SETUP_AUTO_ENABLED_BIT);
-                            strTemp = Convert.ToString(sv_supported[(int)data]);
+                            strTemp = Convert.ToString(sv_enabled[(int)data]);
                             addSummaryRow(79, -1, DMA_SETUP_AUTO_ENABLED_BIT, -1, WORD78_2, strTemp);
                             data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_FEATURES_ENABLED) & (1 << IN_ORDER_DATA_ENABLED_BIT))
                                         >> IN_ORDER_DATA_ENABLED_BIT);
-                            strTemp = Convert.ToString(sv_supported[(int)data]);
+                            strTemp = Convert.ToString(sv_enabled[(int)data]);
                             addSummaryRow(79, -1, IN_ORDER_DATA_ENABLED_BIT, -1, WORD78_4, strTemp);
                         }
                         data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_FEATURES_ENABLED) & (1 << DIPM_ENABLED_BIT)) 
                                     >> DIPM_ENABLED_BIT);
-                        strTemp = Convert.ToString(sv_supported[(int)data]);
+                        strTemp = Convert.ToString(sv_enabled[(int)data]);
                         addSummaryRow(79, -1, DIPM_ENABLED_BIT, -1, WORD78_3, strTemp);
                         data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_FEATURES_ENABLED) & (1 << SSP_ENABLED_BIT)) 
                                     >> SSP_ENABLED_BIT);
-                        strTemp = Convert.ToString(sv_supported[(int)data]);
+                        strTemp = Convert.ToString(sv_enabled[(int)data]);
                         addSummaryRow(79, -1, SSP_ENABLED_BIT, -1, WORD78_6, strTemp);
                         data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_FEATURES_ENABLED) & (1 << DEVICE_AUTO_PARTIAL_SLUMBER_ENABLED_BIT))
                                     >> DEVICE_AUTO_PARTIAL_SLUMBER_ENABLED_BIT);
-                        strTemp = Convert.ToString(sv_supported[(int)data]);
+                        strTemp = Convert.ToString(sv_enabled[(int)data]);
                         addSummaryRow(79, -1, DEVICE_AUTO_PARTIAL_SLUMBER_ENABLED_BIT, -1, WORD79_7, strTemp);
                         data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_FEATURES_ENABLED) & (1 << PHYSLP_ENABLED_BIT)) >> PHYSLP_ENABLED_BIT);
-                        strTemp = Convert.ToString(sv_supported[(int)data]);
+                        strTemp = Convert.ToString(sv_enabled[(int)data]);
                         addSummaryRow(79, -1, PHYSLP_ENABLED_BIT, -1, WORD78_8, strTemp);
                     }
                 }

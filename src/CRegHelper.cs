@@ -167,7 +167,7 @@ namespace ObtaRa
                 // entry is removed first so the new value replaces it.
                 if (isMinimized)
                 {
-                    DeleteRegRunOnceKey();
+                    autorunKeyCU.DeleteValue(this.RegApplicationUI, false);
                     RegApplicationPath = RegApplicationPath + " -M";
                 }
                 Thread.Sleep(500);

@@ -4,6 +4,10 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Xunit;
+
+// The programs started by the tests share two cores; one at a time keeps their timing steady.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace ObtaRa.Tests
 {

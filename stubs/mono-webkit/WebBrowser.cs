@@ -309,7 +309,23 @@ namespace Mono.WebKit
         public bool Back() { return false; }
         public bool Forward() { return false; }
         public void Home() { }
-        public void Reload(ReloadOption option) { Reload(); }
+        /// <summary>
+        /// Mono's WebBrowser.Refresh, which Mono's Control.OnEnabledChanged calls when a modal
+        /// dialog disables and enables the form again, drops the document and asks for this; IE
+        /// keeps its page then, so the page stays and the document is given back at once.
+        /// </summary>
+        public void Reload(ReloadOption option)
+        {
+            Control control = Control.FromHandle(m_handle);
+            while (control != null && !(control is WebBrowserBase))
+            {
+                control = control.Parent;
+            }
+            if (control != null)
+            {
+                typeof(WebBrowserBase).GetField("documentReady", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(control, true);
+            }
+        }
         public void Stop() { }
         public void Go(int index) { }
         public void Go(int index, bool relative) { }
