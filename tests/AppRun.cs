@@ -74,6 +74,16 @@ namespace ObtaRa.Tests
         }
 
         /// <summary>
+        /// Closes the box on screen as its OK button does (the page's hideLightBox ends with
+        /// NavLightBoxHidden) once the box is fully shown, then clicks the rest of the line.
+        /// </summary>
+        public void CloseBox(string then = "")
+        {
+            WaitFor("showLightBox()");
+            Click("external.NavLightBoxHidden();" + then);
+        }
+
+        /// <summary>
         /// The next screen line, after those already waited for, that contains every text.
         /// </summary>
         public string WaitFor(int seconds, params string[] texts)

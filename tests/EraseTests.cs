@@ -43,7 +43,7 @@ namespace ObtaRa.Tests
                 Assert.Contains("volumes=", File.ReadAllLines(app.PathOf("drives/ssd0.txt")));
 
                 // OK: hideLightBox() tells the form the box is gone, then the rescan runs.
-                app.Click("external.NavLightBoxHidden(); external.NavScanDevices()");
+                app.CloseBox(" external.NavScanDevices()");
                 app.WaitFor("putinner(\"StatusPartitions\",\"\")");
             }
         }
@@ -56,13 +56,13 @@ namespace ObtaRa.Tests
             {
                 app.Click("external.NavUsbDriveSelected(99)");
                 app.WaitFor(Message, "Please select a USB drive from the list first.");
-                app.Click("external.NavLightBoxHidden(); external.NavUsbDriveSelected(2)");
+                app.CloseBox(" external.NavUsbDriveSelected(2)");
                 app.WaitFor(Message, "Serial number of the drive to erase: <b>161700412345</b>");
                 app.Click("external.NavSecureEraseProceedUsbDrive()");
                 app.WaitFor(Title, "Done");
                 Assert.Contains("purpose=secure_erase", File.ReadAllText(app.PathOf("E:/SELLETOR/boot.cfg")));
 
-                app.Click("external.NavLightBoxHidden(); external.NavSanitize()");
+                app.CloseBox(" external.NavSanitize()");
                 app.WaitFor(Panel, "Sanitize from a Bootable USB Drive", ">F:(8GB)<");
                 app.Click("external.NavUsbDriveSelected(99)");
                 app.WaitFor("showMessageTip(\"SelectSanitizeUsbDrive\"");
@@ -77,7 +77,7 @@ namespace ObtaRa.Tests
                 app.WaitFor(Message, "not enough free space");
 
                 File.WriteAllText(app.PathOf("F:/.stick"), stick);
-                app.Click("external.NavLightBoxHidden(); external.NavUsbDriveSelected(3)");
+                app.CloseBox(" external.NavUsbDriveSelected(3)");
                 app.WaitFor(Message, "Serial number of the drive to sanitize");
                 app.Click("external.NavSanitizeProceedUsbDrive()");
                 app.WaitFor(Title, "Done");
@@ -150,7 +150,7 @@ namespace ObtaRa.Tests
                 Assert.Empty(Directory.GetFileSystemEntries(app.PathOf("drives/ssd0.data")));
 
                 // The USB config disables the stick for UL240G.
-                app.Click("external.NavLightBoxHidden(); external.NavSelectDrive(1); external.NavSanitize()");
+                app.CloseBox(" external.NavSelectDrive(1); external.NavSanitize()");
                 Assert.DoesNotContain("usbdrive", app.WaitFor(Panel, "<b>170301998877</b>"));
 
                 // The menu disables Sanitize for a drive whose serial another drive has.
@@ -178,7 +178,7 @@ namespace ObtaRa.Tests
                 app.WaitFor(45, Title, "Failed");
                 app.WaitFor(Message, "Error code 1");
 
-                app.Click("external.NavLightBoxHidden(); external.NavSanitizeNow()");
+                app.CloseBox(" external.NavSanitizeNow()");
                 app.WaitFor("putinner(\"LightboxButton1\"", "NavSanitizeProceed");
                 app.Click("external.NavSanitizeProceed()");
                 app.WaitFor(Title, "In Progress");
@@ -187,7 +187,7 @@ namespace ObtaRa.Tests
 
                 foreach (string handler in new[] { "NavSecureErase", "NavSanitize" })
                 {
-                    app.Click("external.NavLightBoxHidden(); external." + handler + "()");
+                    app.CloseBox(" external." + handler + "()");
                     app.WaitFor(Title, "Failed");
                     app.WaitFor(Message, "Error code 1");
                 }
