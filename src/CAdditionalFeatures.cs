@@ -12,7 +12,7 @@ namespace ObtaRa
 		/// The usemap and map name share one number so that each image binds to its own map; the
 		/// numbers must stay unique within the page.
 		/// </summary>
-		private const string m_map_html = "<img src='transparent.png' width='150' height='60' usemap='#AdditionalFeaturesButton<MAP_NUMBER/>' border='0'><map name='AdditionalFeaturesButton<MAP_NUMBER/>'><area shape='rect' coords='0,0,165,80' <ON_CLICK/></map>";
+		private const string m_map_html = "<img src='transparent.png' width='150' height='60' usemap='#AdditionalFeaturesButton<MAP_NUMBER/>' border='0'><map name='AdditionalFeaturesButton<MAP_NUMBER/>'><area shape='rect' coords='0,0,165,80' <ON_CLICK/>></map>";
 		private const string m_feature_html = "<div class='<CLASS_TEXT/>'><TEXT/></div><div class='<CLASS_ICON/>'><ICON/></div><div id='<ID_BUTTON/>' class='<CLASS_BUTTON/>'><MAP/></div>";
 
 		private Dashboard m_dashboard;

@@ -714,7 +714,7 @@ namespace ObtaRa
                     
                 strHtml = getDriveSummary(strHtml, idInfo);
                     
-                if (showOption)
+                if (m_showOption)
                 {                    
                     strHtml = strHtml.Replace("<OPTIONS/>", m_dashboard.getText("drive_hide_options"));
                     strHtml = strHtml.Replace("<ICON/>", "triangle_up_blue.png");
@@ -2211,9 +2211,9 @@ namespace ObtaRa
                 // The disk index is appended as a bare integer to the WQL WHERE clause, so the
                 // query matches partitions whose DiskIndex equals the portId passed by the caller.
                 String query = m_query + index.ToString();
-                ManagementObjectSearcher searcher =  new ManagementObjectSearcher(query);
-
-                foreach (ManagementObject share in searcher.Get())
+                using (ManagementObjectSearcher searcher =  new ManagementObjectSearcher(query))
+                using (ManagementObjectCollection partitions = searcher.Get())
+                foreach (ManagementObject share in partitions)
                 {
                     numofpartitions++;
                     startingOffset = (UInt64)share["StartingOffset"];

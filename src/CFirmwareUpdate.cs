@@ -645,13 +645,15 @@ namespace ObtaRa
                     m_info.button1.link = "javascript:external.NavProceedFirmwareUpdateFromFile();";
                     break;
 				case methods.inWindows:
-                    // When neither FLUF nor medialess is supported, button1.link keeps whatever
-                    // value an earlier box left in the shared m_info. FLUF takes priority when
-                    // both are supported.
+                    // When neither FLUF nor medialess is supported, Proceed opens the options,
+                    // where the USB and ISO methods are. FLUF takes priority when both are
+                    // supported.
                     if (m_method_fluf)
 					    m_info.button1.link = "javascript:external.NavProceedFirmwareUpdateFromWindows();";
                     else if (m_method_medialess)
                         m_info.button1.link = "javascript:external.NavProceedFirmwareUpdateMedialess();";
+                    else
+                        m_info.button1.link = "javascript:hideLightBox();javascript:external.NavShowFirmwareUpdateOptions();";
 					break;
 				case methods.isoFile:
                     m_info.button1.link = "javascript:external.NavProceedFirmwareUpdateIsoFile();";

@@ -166,15 +166,15 @@ namespace ObtaRa
                     //copy registry block file to output directory
                     if (success)
                     {
-                        m_dashboard.getCodeHelperInstance().ExtractResource("block_eDrive_auto_enable.reg", m_usb_directory);
+                        success = m_dashboard.getCodeHelperInstance().ExtractResource("block_eDrive_auto_enable.reg", m_usb_directory);
                     }
 
                     Thread.Sleep(1000);  //give a pause for ready    
 
-                    m_info.title = m_dashboard.getText("text_done_note");
-                    m_info.message = m_dashboard.getText("disable_edrive_succeeded");
+                    m_info.title = m_dashboard.getText(success ? "text_done_note" : "text_failed");
+                    m_info.message = m_dashboard.getText(success ? "disable_edrive_succeeded" : "disable_edrive_failed");
                 }
-                catch (IOException)
+                catch (Exception)
                 {
                     m_info.title = m_dashboard.getText("text_failed");
                     m_info.message = m_dashboard.getText("disable_edrive_failed");

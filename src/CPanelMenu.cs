@@ -89,11 +89,10 @@ namespace ObtaRa
                         mPerformanceEnable[1, 0] = false;
                     }
 
-                    // Sets true, which the reset above already did, so a hardware RAID drive
-                    // leaves the smart entry unchanged.
+                    // A hardware RAID drive gets the smart entry disabled.
                     if (m_dashboard.m_device_list[m_dashboard.m_selected_device].isHWRaid)
                     {
-                        mToolsEnable[1, 0] = true;
+                        mToolsEnable[1, 0] = false;
                     }
 
                     // For a drive flagged as duplicate, trim and the whole first tools row

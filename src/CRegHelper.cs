@@ -108,9 +108,9 @@ namespace ObtaRa
         /// </summary>
         public void CleanUpdateLaterKey(string serial_number, string firmware_version)
         {
-            // Partial match returns the first value name containing the text, so a serial that is
-            // a substring of another can pick the wrong entry.
-            string key_name = m_dashboard.getRegHelperInstance().GetKeyFromPartialName("fw_" + serial_number);
+            // Partial match returns the first value name containing the text; the closing
+            // underscore keeps a serial from matching a longer one that starts with it.
+            string key_name = m_dashboard.getRegHelperInstance().GetKeyFromPartialName("fw_" + serial_number + "_");
             if (key_name != String.Empty)
             {
                 int i = key_name.LastIndexOf("_") + 1;
@@ -133,9 +133,8 @@ namespace ObtaRa
             string key_value = "";
             object key;
             string RegApplicationPath = "\"" + GetValueKey(RegInstallFolder) + RegApplicationApp + "\"";
-            // Each OpenSubKey in the chain returns null when a key is missing, so only the last
-            // step is guarded; a missing intermediate key throws NullReferenceException.
-            RegistryKey autorunKeyCU = Registry.CurrentUser.OpenSubKey("Software", true).OpenSubKey("Microsoft", true).OpenSubKey("Windows", true).OpenSubKey("CurrentVersion", true).OpenSubKey("RunOnce", true);
+            // OpenSubKey returns null when any key of the path is missing.
+            RegistryKey autorunKeyCU = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\RunOnce", true);
             if (autorunKeyCU == null)
                 return key_value;
 
@@ -151,14 +150,15 @@ namespace ObtaRa
         public void CreateRegRunOnceKey(bool isMinimized)
         {
             string RegApplicationPath = "\"" + GetValueKey(RegInstallFolder) + RegApplicationApp + "\"";
-            RegistryKey autorunKeyCU = Registry.CurrentUser.OpenSubKey("Software", true).OpenSubKey("Microsoft", true).OpenSubKey("Windows", true).OpenSubKey("CurrentVersion", true).OpenSubKey("RunOnce", true);
+            RegistryKey autorunKeyCU = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\RunOnce", true);
             if (autorunKeyCU == null)
             {
                 // Creates RunOnce if absent and reopens it writable, since the key returned by
                 // CreateSubKey here is not kept.
-                autorunKeyCU = Registry.CurrentUser.OpenSubKey("Software", true).OpenSubKey("Microsoft", true).OpenSubKey("Windows", true).OpenSubKey("CurrentVersion", true);
-                autorunKeyCU.CreateSubKey("RunOnce");
-                autorunKeyCU = Registry.CurrentUser.OpenSubKey("Software", true).OpenSubKey("Microsoft", true).OpenSubKey("Windows", true).OpenSubKey("CurrentVersion", true).OpenSubKey("RunOnce", true);
+                autorunKeyCU = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion", true);
+                autorunKeyCU.CreateSubKey("RunOnce").Close();
+                autorunKeyCU.Close();
+                autorunKeyCU = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\RunOnce", true);
             }
 
             if (autorunKeyCU != null)
@@ -181,7 +181,7 @@ namespace ObtaRa
 
         public void DeleteRegRunOnceKey()
         {
-            RegistryKey autorunKeyCU = Registry.CurrentUser.OpenSubKey("Software", true).OpenSubKey("Microsoft", true).OpenSubKey("Windows", true).OpenSubKey("CurrentVersion", true).OpenSubKey("RunOnce", true);
+            RegistryKey autorunKeyCU = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\RunOnce", true);
             if (autorunKeyCU != null)
             {
                 object key = autorunKeyCU.GetValue(this.RegApplicationUI);
@@ -293,12 +293,11 @@ namespace ObtaRa
                 return value;
 
             object key = Registrar.GetValue(name);
+            Registrar.Close();
             if (key == null)
                 return value;
 
             value = key.ToString();
-
-            Registrar.Close();
 
             if (m_dashboard != null)
                 m_dashboard.getDebugPrintInstance().print("GetValueKey: name=" + name + " value=" + value);
@@ -316,12 +315,11 @@ namespace ObtaRa
                 return value;
 
             object key = Registrar.GetValue(name);
+            Registrar.Close();
             if (key == null)
                 return value;
 
             value = key.ToString();
-
-            Registrar.Close();
 
             if (m_dashboard != null)
                 m_dashboard.getDebugPrintInstance().print("GetStringValueKey: name=" + name + " value=" + value);
@@ -344,12 +342,11 @@ namespace ObtaRa
                 return value;
 
             object key = Registrar.GetValue(name);
+            Registrar.Close();
             if (key == null)
                 return value;
 
             value = Convert.ToInt32(key);
-
-            Registrar.Close();
 
             return value;
         }
@@ -365,18 +362,16 @@ namespace ObtaRa
             int value = 0;
             string name = "Attributes";
             Registrar = Registry.LocalMachine
-                .OpenSubKey("SYSTEM").OpenSubKey("CurrentControlSet").OpenSubKey("Control").OpenSubKey("Power")
-                .OpenSubKey("PowerSettings").OpenSubKey("0012ee47-9041-4b5d-9b77-535fba8b1442").OpenSubKey("0b2d69d7-a2a1-449c-9680-f91c70521c60");
+                .OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Power\PowerSettings\0012ee47-9041-4b5d-9b77-535fba8b1442\0b2d69d7-a2a1-449c-9680-f91c70521c60");
             if (Registrar == null)
                  return false;
 
             object key = Registrar.GetValue(name);
+            Registrar.Close();
             if (key == null)
                  return false;
 
             value = Convert.ToInt32(key);
-
-            Registrar.Close();
 
             if (value == 2)
                 return true;
@@ -386,8 +381,8 @@ namespace ObtaRa
 
 
         /// <summary>
-        /// Returns -1 when any part of the path is missing, since the chained OpenSubKey throws and
-        /// the exception is caught.
+        /// Returns -1 when any part of the path or the value is missing, or the value is not a
+        /// number.
         /// </summary>
         public int getAcSettingIndex(string strGUID)
         {
@@ -396,25 +391,18 @@ namespace ObtaRa
             string name = "ACSettingIndex";
             try
             {
-                Registrar = Registry.LocalMachine.OpenSubKey("SYSTEM")
-                    .OpenSubKey("CurrentControlSet")
-                    .OpenSubKey("Control")
-                    .OpenSubKey("Power")
-                    .OpenSubKey("User")
-                    .OpenSubKey("PowerSchemes")
-                    .OpenSubKey(strGUID)
-                    .OpenSubKey("0012ee47-9041-4b5d-9b77-535fba8b1442")
-                    .OpenSubKey("0b2d69d7-a2a1-449c-9680-f91c70521c60");
+                Registrar = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Power\User\PowerSchemes\" + strGUID
+                    + @"\0012ee47-9041-4b5d-9b77-535fba8b1442\0b2d69d7-a2a1-449c-9680-f91c70521c60");
                 if (Registrar == null)
                     return value;
 
                 object key = Registrar.GetValue(name);
+                Registrar.Close();
                 if (key == null)
                     return value;
 
                 value = Convert.ToInt32(key);
 
-                Registrar.Close();
                 return value;
             }
             catch (Exception)
@@ -433,15 +421,8 @@ namespace ObtaRa
             string name = "ACSettingIndex";
             try
             {
-                Registrar = Registry.LocalMachine.OpenSubKey("SYSTEM", true)
-                    .OpenSubKey("CurrentControlSet", true)
-                    .OpenSubKey("Control", true);
-                Registrar = Registrar.OpenSubKey("Power", true);
-                Registrar = Registrar.OpenSubKey("User", true);
-                Registrar = Registrar.OpenSubKey("PowerSchemes", true);
-                Registrar = Registrar.OpenSubKey(strGUID, true);
-                Registrar = Registrar.OpenSubKey("0012ee47-9041-4b5d-9b77-535fba8b1442", true);
-                Registrar = Registrar.OpenSubKey("0b2d69d7-a2a1-449c-9680-f91c70521c60", true);
+                Registrar = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Power\User\PowerSchemes\" + strGUID
+                    + @"\0012ee47-9041-4b5d-9b77-535fba8b1442\0b2d69d7-a2a1-449c-9680-f91c70521c60", true);
 
                 if (Registrar == null)
                     return ;
@@ -566,6 +547,7 @@ namespace ObtaRa
                     return "";
 
                 string[] names = Registrar.GetValueNames();
+                Registrar.Close();
                 foreach (string key_name in names)
                 {
                     if (key_name.Contains(name))

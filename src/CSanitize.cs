@@ -104,7 +104,7 @@ namespace ObtaRa
             // Erase is offered only when the drive supports it and is either this vendor's SSD or
             // the OS is at most Windows Server 2012 R2.
             if (isSupported == true && 
-               (m_dashboard.m_device_list[m_dashboard.m_selected_device].dl.devType == (uint)CScanDevices.device_type.SELLETOR_SSD ||
+               (m_dashboard.m_selected_device >= 0 && m_dashboard.m_device_list[m_dashboard.m_selected_device].dl.devType == (uint)CScanDevices.device_type.SELLETOR_SSD ||
                 (int)m_dashboard.getSystemInformation().win_version <= (int)CGetSystemInfo.windows_version.WIN_SERVER_2012R2))
             {
                 string strButton = m_sanitize_button;

@@ -100,7 +100,7 @@ namespace ObtaRa
             }
 
             //nvme lite, but not OS 
-            if (m_dashboard.m_device_list[m_dashboard.m_selected_device].dl.devType != 3
+            if (m_dashboard.m_selected_device >= 0 && m_dashboard.m_device_list[m_dashboard.m_selected_device].dl.devType != 3
                 && (int)m_dashboard.getSystemInformation().win_version > 6)
             {
                 strTmp = strTmp.Replace("<TITLE/>", m_dashboard.getText("secure_erase_na_byOS"));

@@ -165,6 +165,8 @@ namespace ObtaRa
                 System.Threading.Thread.Sleep(2000);
                 showTrimEnableError();
             }
+            p.WaitForExit();
+            p.Close();
         }
 
         // if output equals to DisableDeleteNotify = 1 it is disabled TRIM
@@ -347,17 +349,20 @@ namespace ObtaRa
                     }
                     else
                     {
+                        m_manual_trim = false;
                         m_dashboard.getErrorsInstance().show(-3);
                     }
                 }
                 else
                 {
+                    m_manual_trim = false;
                     m_dashboard.getErrorsInstance().show(-2);
                 }
 
             }
             catch (Exception exception)
             {
+                m_manual_trim = false;
                 m_dashboard.getErrorsInstance().show(-1);
             }
         }
@@ -496,7 +501,6 @@ namespace ObtaRa
                 // Normalises the stored value to the enum name (a numeric "3" becomes "weekly"),
                 // so it matches the option values built in showTrimPanel.
                 m_frequency = tempFrequency.ToString();
-                m_dashboard.getRegHelperInstance().SetValueKey(REG_KEY_SCHEDULE_TRIM_FREQUENCY + serialNum, m_frequency);
 
                 // Create an action that launches the dashboard whenever the trigger fires
                 IActionCollection actionCollection = task.Actions;
@@ -538,13 +542,15 @@ namespace ObtaRa
                 IRegisteredTask registeredTask = taskFolder.RegisterTaskDefinition(taskName, task, ((int)(TaskScheduler._TASK_CREATION.TASK_CREATE_OR_UPDATE)), "SYSTEM",
                         null, _TASK_LOGON_TYPE.TASK_LOGON_NONE, null);
 
-                // The status key is written only when the registered task reports itself enabled.
+                // The frequency and status keys are written only when the registered task reports
+                // itself enabled.
                 if (registeredTask.Enabled!=true)
                 {
                     m_dashboard.getErrorsInstance().show(-1);
                 }
                 else
                 {
+                    m_dashboard.getRegHelperInstance().SetValueKey(REG_KEY_SCHEDULE_TRIM_FREQUENCY + serialNum, m_frequency);
                     m_dashboard.getRegHelperInstance().SetValueKey(REG_KEY_SCHEDULE_TRIM_STATUS + serialNum, SCHEDULE_TRIM_ENABLED);
                 }
             }

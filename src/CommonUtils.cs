@@ -54,14 +54,14 @@ namespace ObtaRa
                 bool isKey = false;
                 StringBuilder combinationArgs = null;
 
-                // Last() throws on an empty array; the catch then shows the message and the
-                // still-empty dictionary is returned.
-                string lastArg = args.Last(); // holding the last argument in args
+                int argsLeft = args.Length; // arguments after the current one
                 foreach (string arg in args)
                 {
+                    argsLeft--;
                     string[] parts = splitter.Split(arg);
-                    // A '-' anywhere marks the argument as a switch, not only a leading one.
-                    if (arg.Contains("-"))
+                    // Only a leading '-' or '--' marks the argument as a switch; a '-' inside a
+                    // value, as in a path, keeps it a value.
+                    if (splitter.IsMatch(arg))
                     {
                         isKey = true;
                     }
@@ -84,9 +84,9 @@ namespace ObtaRa
                             combinationArgs.Append(" ").Append(parts[0]);
                         }
 
-                        // The value loop skips ahead unless arg matches the last argument by text,
-                        // so the final value falls through to be stored.
-                        if (!arg.Equals(lastArg))
+                        // The value loop skips ahead unless arg is the last argument, so the final
+                        // value falls through to be stored.
+                        if (argsLeft > 0)
                         {
                             continue;
                         }

@@ -185,11 +185,19 @@ namespace ObtaRa.Tests
                 app.WaitFor(45, Title, "Failed");
                 app.WaitFor(Message, "Error code 1");
 
+                // A stick whose data cannot be read makes the boot-stick calls throw.
+                Directory.CreateDirectory(app.PathOf("G:"));
+                Process.Start("ln", "-s /proc/self/mem \"" + app.PathOf("G:/.stick") + "\"").WaitForExit();
                 foreach (string handler in new[] { "NavSecureErase", "NavSanitize" })
                 {
                     app.CloseBox(" external." + handler + "()");
                     app.WaitFor(Title, "Failed");
                     app.WaitFor(Message, "Error code 1");
+                    app.Click("external.NavUsbDriveSelected(2)");
+                    app.WaitFor("putinner(\"LightboxButton1\"", handler + "ProceedUsbDrive()");
+                    app.Click("external." + handler + "ProceedUsbDrive()");
+                    app.WaitFor(Title, "In Progress");
+                    app.WaitFor(Title, "Failed");
                 }
             }
         }

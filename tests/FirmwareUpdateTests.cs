@@ -209,6 +209,9 @@ namespace ObtaRa.Tests
                 Assert.Contains("New version: U2130RL", panel);
                 Assert.Contains("Download ISO", panel);
                 Assert.DoesNotContain("Create USB Drive", panel);
+                // Its update button's Proceed leads to these options.
+                app.Click("external.NavUpdateFirmwareFromWindows()");
+                app.WaitFor(Button1, "NavShowFirmwareUpdateOptions()");
 
                 // With no method the drive is offered no update, only a check and the file.
                 app.SetDrive(1, "ffu", "");

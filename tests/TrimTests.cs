@@ -9,6 +9,8 @@ namespace ObtaRa.Tests
         private const string Checked = "putinner(\"TrimWindowsCheckbox\",\"<input type='checkbox' onClick='javascript:external.NavEnableTrim(0);' checked >\")";
         private const string Unchecked = "putinner(\"TrimWindowsCheckbox\",\"<input type='checkbox' onClick='javascript:external.NavEnableTrim(1);' >\")";
 
+        private const string Done = "updateProgressBar(\"ProgressSoFar\",100,0)";
+
         private static string registry(AppRun app)
         {
             return File.ReadAllText(app.PathOf("registry/LocalMachine/software/selletor/ssd dashboard/values.xml"));
@@ -30,6 +32,14 @@ namespace ObtaRa.Tests
                 app.WaitFor("putinner(\"LightboxMessage\",\"TRIM has completed.\")");
                 Assert.DoesNotContain("None", app.WaitFor("putinner(\"TrimNowLastRun\",\"Last run: "));
                 Assert.Contains(" C: D: -O -H", File.ReadAllText(app.PathOf("defrag.log")));
+
+                // With the drive gone the error box shows and the bar ends at 100, as above.
+                app.WaitFor(15, Done);
+                File.Move(app.PathOf("drives/ssd0.txt"), app.PathOf("ssd0.away"));
+                app.Click("external.NavLightBoxHidden(); external.NavRunTrimNow()");
+                app.WaitFor("putinner(\"LightboxTitle\",\"Failed\")");
+                app.WaitFor(15, Done);
+                Assert.False(app.Shows("updateProgressBar", 2));
             }
         }
 
@@ -49,6 +59,13 @@ namespace ObtaRa.Tests
                 app.Start("-TRIM", "-MODEL", "\"SELLETOR SSD XP480G\"", "-SERIAL", "999");
                 Assert.True(app.WaitForExit(60));
                 Assert.Equal(log, File.ReadAllText(app.PathOf("defrag.log")));
+
+                // A hyphen inside a value keeps it a value.
+                app.SetDrive(0, "serial", "1617-00412345");
+                app.Start("-TRIM", "-MODEL", "\"SELLETOR SSD XP480G\"", "-SERIAL", "1617-00412345");
+                Assert.True(app.WaitForExit(60));
+                Assert.Contains("REG_KEY_SCHEDULE_TRIM_RESULT_1617-00412345\"", registry(app));
+                app.SetDrive(0, "serial", "161700412345");
 
                 app.Start();
                 app.WaitFor("putinner(\"StatusModel\"");
