@@ -198,6 +198,13 @@ namespace ObtaRa.Tests
                 app.WaitFor("putinner(\"LightboxTitle\",\"Please Note\")");
                 app.WaitFor("putinner(\"LightboxMessage\",\"Please select a USB drive from the list first.\")");
 
+                // A stick that refuses writing: the folder is sysfs, where root gets access denied.
+                Process.Start("ln", "-s /sys/kernel \"" + app.PathOf(EdriveFolder) + "\"").WaitForExit();
+                app.Click("external.NavUsbDriveSelected(2)");
+                app.WaitFor("putinner(\"LightboxTitle\",\"Failed\")");
+                app.WaitFor("showLightBox()");
+                File.Delete(app.PathOf(EdriveFolder));
+
                 // The stick is pulled after the list was read.
                 Directory.Move(app.PathOf("E:"), app.PathOf("E.away"));
                 app.Click("external.NavUsbDriveSelected(2)");
@@ -211,12 +218,6 @@ namespace ObtaRa.Tests
                 Directory.Move(app.PathOf("E.away"), app.PathOf("E:"));
                 app.Click("external.NavRefreshUsbDrives()");
                 app.WaitFor("putinner(\"HelpSubPanel\"", "<option value=\"99\" selected>Select a USB drive</option><option value=\"2\">E:(16GB)</option><option value=\"3\">F:(8GB)</option>");
-
-                // A stick that refuses writing: the folder is sysfs, where root gets access denied.
-                Process.Start("ln", "-s /sys/kernel \"" + app.PathOf(EdriveFolder) + "\"").WaitForExit();
-                app.Click("external.NavUsbDriveSelected(2)");
-                app.WaitFor("putinner(\"LightboxTitle\",\"Failed\")");
-                File.Delete(app.PathOf(EdriveFolder));
             }
         }
     }
