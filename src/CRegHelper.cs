@@ -23,6 +23,7 @@ namespace ObtaRa
         private string RegSelletorPath;
         private const string RegSelletorPath_x86 = @"Software\SelleTor\SSD Dashboard";
         private const string RegSelletorPath_x64 = @"Software\Wow6432Node\SelleTor\SSD Dashboard";
+        private const string RegRunOncePath = @"Software\Microsoft\Windows\CurrentVersion\RunOnce";
         public const string HKEY_SYSTEM_SECURE_BOOT = @"SYSTEM\CurrentControlSet\Control\SecureBoot\State\UEFISecureBootEnabled";
 
         private RegistryKey RegInstalledKey;
@@ -134,7 +135,7 @@ namespace ObtaRa
             object key;
             string RegApplicationPath = "\"" + GetValueKey(RegInstallFolder) + RegApplicationApp + "\"";
             // OpenSubKey returns null when any key of the path is missing.
-            RegistryKey autorunKeyCU = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\RunOnce", true);
+            RegistryKey autorunKeyCU = Registry.CurrentUser.OpenSubKey(RegRunOncePath, true);
             if (autorunKeyCU == null)
                 return key_value;
 
@@ -150,7 +151,7 @@ namespace ObtaRa
         public void CreateRegRunOnceKey(bool isMinimized)
         {
             string RegApplicationPath = "\"" + GetValueKey(RegInstallFolder) + RegApplicationApp + "\"";
-            RegistryKey autorunKeyCU = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\RunOnce", true);
+            RegistryKey autorunKeyCU = Registry.CurrentUser.OpenSubKey(RegRunOncePath, true);
             if (autorunKeyCU == null)
             {
                 // Creates RunOnce if absent and reopens it writable, since the key returned by
@@ -158,7 +159,7 @@ namespace ObtaRa
                 autorunKeyCU = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion", true);
                 autorunKeyCU.CreateSubKey("RunOnce").Close();
                 autorunKeyCU.Close();
-                autorunKeyCU = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\RunOnce", true);
+                autorunKeyCU = Registry.CurrentUser.OpenSubKey(RegRunOncePath, true);
             }
 
             if (autorunKeyCU != null)
@@ -181,7 +182,7 @@ namespace ObtaRa
 
         public void DeleteRegRunOnceKey()
         {
-            RegistryKey autorunKeyCU = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\RunOnce", true);
+            RegistryKey autorunKeyCU = Registry.CurrentUser.OpenSubKey(RegRunOncePath, true);
             if (autorunKeyCU != null)
             {
                 object key = autorunKeyCU.GetValue(this.RegApplicationUI);
