@@ -859,9 +859,7 @@ namespace ObtaRa
             {
                 strIndex = "";
             }
-            // String.Format with only a "{0}" copies the template, so the Replace calls below
-            // never touch HTML_SUMMARY_ITEM itself.
-            String strTmp = String.Format("{0}", HTML_SUMMARY_ITEM);
+            String strTmp = HTML_SUMMARY_ITEM;
                 
             // Row colour alternates on the count of data rows. Group headers do not advance the
             // counter, so striping continues across a header.
@@ -931,12 +929,12 @@ namespace ObtaRa
             m_identify_count = 0;
             // This is the raw identify buffer. Every constant used with it is a byte offset, twice
             // the ATA word number.
-            Byte[] g_pAdapterModelId = idinfo.IdentifyBuf;
+            Byte[] identifyBuf = idinfo.IdentifyBuf;
             identifyInfo = new StringBuilder();
 
-            addSummaryRow(1, WORD1, Convert.ToString(BitConverter.ToUInt16(g_pAdapterModelId, NUM_OF_CYLINDERS)));
-            addSummaryRow(3, WORD3, Convert.ToString(BitConverter.ToUInt16(g_pAdapterModelId, NUM_OF_HEADS)));
-            addSummaryRow(6, WORD6, Convert.ToString(BitConverter.ToUInt16(g_pAdapterModelId, NUM_OF_SECTORS)));
+            addSummaryRow(1, WORD1, Convert.ToString(BitConverter.ToUInt16(identifyBuf, NUM_OF_CYLINDERS)));
+            addSummaryRow(3, WORD3, Convert.ToString(BitConverter.ToUInt16(identifyBuf, NUM_OF_HEADS)));
+            addSummaryRow(6, WORD6, Convert.ToString(BitConverter.ToUInt16(identifyBuf, NUM_OF_SECTORS)));
 
             String strTemp;
             UInt16 data, dataUpper;
@@ -944,37 +942,37 @@ namespace ObtaRa
             UInt32 data32;
             ulong data64;
 
-            UInt16 majorVersion = BitConverter.ToUInt16(g_pAdapterModelId, MAJOR_VERSION_NUMBER);
+            UInt16 majorVersion = BitConverter.ToUInt16(identifyBuf, MAJOR_VERSION_NUMBER);
             UInt16 ataVersion;
 
             // The highest set major-version bit wins. Bits are tested from ACS-3 down to ATA-5,
             // and ataVersion takes the matching number.
-            if ((majorVersion & (UInt16)((1 << ACS3_BIT))) != 0)
+            if ((majorVersion & (1 << ACS3_BIT)) != 0)
             {
                 strTemp = "ATA-ACS3";
                 ataVersion = 10;
             }
-            else if ((majorVersion & (UInt16)((1 << ACS2_BIT))) != 0)
+            else if ((majorVersion & (1 << ACS2_BIT)) != 0)
             {
                 strTemp = "ATA-ACS2";
                 ataVersion = 9;
             }
-            else if ((majorVersion & (UInt16)((1 << ATA8_BIT))) != 0)
+            else if ((majorVersion & (1 << ATA8_BIT)) != 0)
             {
                 strTemp = "ATA8-ACS";
                 ataVersion = 8;
             }
-            else if ((majorVersion & (UInt16)(1 << ATA7_BIT)) != 0)
+            else if ((majorVersion & (1 << ATA7_BIT)) != 0)
             {
                 strTemp = "ATA/ATAPI-7";
                 ataVersion = 7;
             }
-            else if ((majorVersion & (UInt16)((1 << ATA6_BIT))) != 0)
+            else if ((majorVersion & (1 << ATA6_BIT)) != 0)
             {
                 strTemp = "ATA/ATAPI-6";
                 ataVersion = 6;
             }
-            else if ((majorVersion & (UInt16)((1 << ATA5_BIT))) != 0)
+            else if ((majorVersion & (1 << ATA5_BIT)) != 0)
             {
                 strTemp = "ATA/ATAPI-5";
                 ataVersion = 5;
@@ -999,7 +997,7 @@ namespace ObtaRa
 
             addSummaryRow(80, WORD80, strTemp);
 
-            majorVersion = BitConverter.ToUInt16(g_pAdapterModelId, TRANSPORT_MAJOR_VERSION_NUMBER);
+            majorVersion = BitConverter.ToUInt16(identifyBuf, TRANSPORT_MAJOR_VERSION_NUMBER);
 
             // A zero word 222 adds no transport row at all.
             if (majorVersion != 0)
@@ -1011,7 +1009,7 @@ namespace ObtaRa
                 if (data == 0)
                 {
                     //Parallel
-                    strTemp = String.Format(VALUE_PATA);
+                    strTemp = VALUE_PATA;
                     if ((majorVersion & (1 << ATA8_APT_OR_AST_BIT)) != 0)
                     {
                         strTemp += " ATA8-APT,";
@@ -1024,13 +1022,13 @@ namespace ObtaRa
                     // standard bit is set, the last character of the prefix, its colon, is removed
                     // instead.
                     strTemp = strTemp.Remove(strTemp.Length - 1, 1);
-                    addSummaryRow(WWN4, WORD222, strTemp);
+                    addSummaryRow(222, WORD222, strTemp);
                 }
                 else if (data == 1)
                 {
                     //Serial
                   
-                    strTemp = String.Format(VALUE_SATA);
+                    strTemp = VALUE_SATA;
                     if ((majorVersion & (1 << ATA8_APT_OR_AST_BIT)) != 0)
                     {
                         strTemp += " ATA8-AST,";
@@ -1058,16 +1056,16 @@ namespace ObtaRa
                     // Same trailing-comma removal as in the parallel branch. With no revision bits
                     // set, it drops the colon from the prefix.
                     strTemp = strTemp.Remove(strTemp.Length - 1, 1);
-                    addSummaryRow(WWN4, WORD222, strTemp);
+                    addSummaryRow(222, WORD222, strTemp);
                 }
                 else
                 {
-                    strTemp = String.Format(VALUE_RESERVED);
-                    addSummaryRow(WWN4, WORD222, strTemp);
+                    strTemp = VALUE_RESERVED;
+                    addSummaryRow(222, WORD222, strTemp);
                 }
             }
 
-            majorVersion = BitConverter.ToUInt16(g_pAdapterModelId, TRANSPORT_MINOR_VERSION_NUMBER);
+            majorVersion = BitConverter.ToUInt16(identifyBuf, TRANSPORT_MINOR_VERSION_NUMBER);
 
             // A zero word 223 adds no row. Only two exact codes get a name, and any other non-zero
             // code shows as "Unknown".
@@ -1080,68 +1078,68 @@ namespace ObtaRa
                 else if (majorVersion == 0x0051)
                     strTemp = "ATA-AST T13 D1697 Version 1";
                 else
-                    strTemp = String.Format(VALUE_UNKNOWN);
+                    strTemp = VALUE_UNKNOWN;
                 addSummaryRow(223, WORD223, strTemp);
             }
 
             // Each flag is masked and then shifted down to 0 or 1 so that it can index the
             // two-element label arrays. Any other value would throw IndexOutOfRangeException.
-            data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, CAPABILITIES_1) & (1 << LBA_SUPPORTED_BIT)) >>
+            data = (UInt16)((BitConverter.ToUInt16(identifyBuf, CAPABILITIES_1) & (1 << LBA_SUPPORTED_BIT)) >>
                             LBA_SUPPORTED_BIT);
 
-            strTemp = Convert.ToString(sv_yes_no_message[(int)data]);
+            strTemp = sv_yes_no_message[data];
             addSummaryRow(49, WORD49, strTemp);
 
             // The 48-bit sector count is listed only when word 83 bit 10 reports 48-bit
             // addressing.
-            if ((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SETS_SUPPORTED) & (1 << ADDR_48_BIT_SUPPORTED_BIT)) != 0)
+            if ((BitConverter.ToUInt16(identifyBuf, COMMAND_SETS_SUPPORTED) & (1 << ADDR_48_BIT_SUPPORTED_BIT)) != 0)
             {
                 // Words 100 to 103 form one 64-bit little-endian count starting at byte 200.
                 // Reading eight bytes covers all four words.
-                data64 = (ulong)BitConverter.ToInt64(g_pAdapterModelId, MAXIMUM_USER_LBA_48BIT_MODE);
+                data64 = (ulong)BitConverter.ToInt64(identifyBuf, MAXIMUM_USER_LBA_48BIT_MODE);
 
                 strTemp = String.Format("{0} (0x{1:x})", data64, data64);
                 addSummaryRow(100, 103, WORD100_103, strTemp);
             }
 
             // Words 60 and 61 together are a 32-bit count, read as four bytes from byte 120.
-            data32 = (UInt32)BitConverter.ToInt32(g_pAdapterModelId, MAXIMUM_USER_LBA_28BIT_MODE);
+            data32 = (UInt32)BitConverter.ToInt32(identifyBuf, MAXIMUM_USER_LBA_28BIT_MODE);
 
             strTemp = String.Format("{0} (0x{1:x})", data32, data32);
             addSummaryRow(60, 61, WORD60_61, strTemp);
 
             // Bit 0 of word 53 marks words 54 to 58 as valid. Without it, the current geometry
             // rows are omitted.
-            data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, FIELDS_VALID) & (1 << CURRENT_VALUES_BIT)));
+            data = (UInt16)((BitConverter.ToUInt16(identifyBuf, FIELDS_VALID) & (1 << CURRENT_VALUES_BIT)));
             if (data != 0)
             {
-                strTemp = String.Format("{0} (0x{1:x})", BitConverter.ToUInt16(g_pAdapterModelId, NUM_OF_CURRENT_CYLINDERS), BitConverter.ToUInt16(g_pAdapterModelId, NUM_OF_CURRENT_CYLINDERS));
-                addSummaryRow(MODEL_NAME_OFFSET, -1, WORD54, strTemp);
-                strTemp = String.Format("{0} (0x{1:x})", BitConverter.ToUInt16(g_pAdapterModelId, NUM_OF_CURRENT_HEADS), BitConverter.ToUInt16(g_pAdapterModelId, NUM_OF_CURRENT_HEADS));
+                strTemp = String.Format("{0} (0x{1:x})", BitConverter.ToUInt16(identifyBuf, NUM_OF_CURRENT_CYLINDERS), BitConverter.ToUInt16(identifyBuf, NUM_OF_CURRENT_CYLINDERS));
+                addSummaryRow(54, -1, WORD54, strTemp);
+                strTemp = String.Format("{0} (0x{1:x})", BitConverter.ToUInt16(identifyBuf, NUM_OF_CURRENT_HEADS), BitConverter.ToUInt16(identifyBuf, NUM_OF_CURRENT_HEADS));
                 addSummaryRow(55, -1, WORD55, strTemp);
-                strTemp = String.Format("{0} (0x{1:x})", BitConverter.ToUInt16(g_pAdapterModelId, NUM_OF_CURRENT_SECTORS), BitConverter.ToUInt16(g_pAdapterModelId, NUM_OF_CURRENT_SECTORS));
+                strTemp = String.Format("{0} (0x{1:x})", BitConverter.ToUInt16(identifyBuf, NUM_OF_CURRENT_SECTORS), BitConverter.ToUInt16(identifyBuf, NUM_OF_CURRENT_SECTORS));
                 addSummaryRow(56, -1, WORD56, strTemp);
                 // Words 57 and 58 (byte 114) hold the current CHS capacity. The constant used here
                 // is byte 14, the offset of word 7.
-                data32 = (UInt32)BitConverter.ToInt32(g_pAdapterModelId, CURRENT_CAPACITY_CHS);
+                data32 = (UInt32)BitConverter.ToInt32(identifyBuf, CURRENT_CAPACITY_CHS);
                 strTemp = String.Format("{0} (0x{1:x})", data32, data32);
                 addSummaryRow(7, WORD7, strTemp);
             }
 
             // Bit 2 of word 53 marks word 88 as valid. Otherwise only a "None" row is added for
             // Ultra-DMA.
-            data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, FIELDS_VALID) & (1 << ULTRA_DMA_TIMING_BIT)));
+            data = (UInt16)((BitConverter.ToUInt16(identifyBuf, FIELDS_VALID) & (1 << ULTRA_DMA_TIMING_BIT)));
             
             if (data != 0)
             {
                 // The full 16-bit word is kept, but only its low seven bits are listed below as
                 // supported modes 0 to 6.
-                dataUpper = BitConverter.ToUInt16(g_pAdapterModelId, ULTRA_DMA_MODES);
+                dataUpper = BitConverter.ToUInt16(identifyBuf, ULTRA_DMA_MODES);
                 // The high byte of word 88 holds the selected Ultra-DMA mode as a single bit. It
                 // is shifted right until it equals 1, and i ends as that bit's index. For example,
                 // 0x20 gives i = 5. With no bit set the value becomes 0 and never equals 1, so the
                 // loop stops at i = 64.
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, ULTRA_DMA_MODES)) >> 8);
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, ULTRA_DMA_MODES)) >> 8);
                 i = 0;
                 while ((data != 0x01) && (i < 64))
                 {
@@ -1186,17 +1184,17 @@ namespace ObtaRa
                 addSummaryRow(53, -1, UDMA_MODE_2_BIT, -1, WORD53, VALUE_NONE);
             }
 
-            data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, CAPABILITIES_1) & (1 << DMA_SUPPORTED_BIT)) >> 8);
+            data = (UInt16)((BitConverter.ToUInt16(identifyBuf, CAPABILITIES_1) & (1 << DMA_SUPPORTED_BIT)) >> 8);
 
-            strTemp = Convert.ToString(sv_supported[(int)data]);
+            strTemp = sv_supported[data];
 
             addSummaryRow(49, -1, DMA_SUPPORTED_BIT, -1, WORD49_8, strTemp);
 
             // Byte 126 is the low byte of word 63 on this little-endian layout. Masking with 0x7
             // keeps only the supported-mode bits 0 to 2.
-            if ((g_pAdapterModelId[MULTIWORD_DMA] & 0x7) != 0)
+            if ((identifyBuf[MULTIWORD_DMA] & 0x7) != 0)
             {
-                dataUpper = g_pAdapterModelId[MULTIWORD_DMA];
+                dataUpper = identifyBuf[MULTIWORD_DMA];
                 strTemp = "";
                 if ((dataUpper & 0x1) != 0)
                     strTemp += "0,";
@@ -1211,7 +1209,7 @@ namespace ObtaRa
 
                 // Same single-bit search as for Ultra-DMA, applied to the high byte of word 63. It
                 // is capped at 8 iterations because only eight bits can be set.
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, MULTIWORD_DMA)) >> 8);
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, MULTIWORD_DMA)) >> 8);
                 i = 0;
                 while ((data != 0x01) && (i < 8))
                 {
@@ -1223,9 +1221,9 @@ namespace ObtaRa
                 // mode value by 9. If neither matches, no multiword DMA mode is active.
                 if (i <= DMA_MODE_2_SUPPORTED_BIT)
                     strTemp = Convert.ToString(i);
-                else if ((BitConverter.ToUInt16(g_pAdapterModelId, CF_ADVANCED_IDE) & ADV_CURRENT_DMA_MODE_MASK) == (DMA_MODE_3_SELECTED_VALUE << 9))
+                else if ((BitConverter.ToUInt16(identifyBuf, CF_ADVANCED_IDE) & ADV_CURRENT_DMA_MODE_MASK) == (DMA_MODE_3_SELECTED_VALUE << 9))
                     strTemp = "3";
-                else if ((BitConverter.ToUInt16(g_pAdapterModelId, CF_ADVANCED_IDE) & ADV_CURRENT_DMA_MODE_MASK) == (DMA_MODE_4_SELECTED_VALUE << 9))
+                else if ((BitConverter.ToUInt16(identifyBuf, CF_ADVANCED_IDE) & ADV_CURRENT_DMA_MODE_MASK) == (DMA_MODE_4_SELECTED_VALUE << 9))
                     strTemp = "4";
                 else
                     strTemp = VALUE_NONE;
@@ -1241,31 +1239,31 @@ namespace ObtaRa
 
             // Everything from here to the end of the table depends on bit 1 of word 53. A device
             // without that bit gets only the rows above.
-            if ((BitConverter.ToUInt16(g_pAdapterModelId, FIELDS_VALID) & (1 << ADDITIONAL_TIMING_BIT)) != 0)
+            if ((BitConverter.ToUInt16(identifyBuf, FIELDS_VALID) & (1 << ADDITIONAL_TIMING_BIT)) != 0)
             {
-                strTemp = Convert.ToString(g_pAdapterModelId[MIN_MULTIWORD_DMA_TIMING]);
+                strTemp = Convert.ToString(identifyBuf[MIN_MULTIWORD_DMA_TIMING]);
 
                 addSummaryRow(65, WORD65, strTemp);
-                strTemp = Convert.ToString(g_pAdapterModelId[MANU_MULTIWORD_DMA_TIMING]);
+                strTemp = Convert.ToString(identifyBuf[MANU_MULTIWORD_DMA_TIMING]);
                 addSummaryRow(66, WORD66, strTemp);
                 // The PIO mode 3 and 4 bits live in the low byte of word 64. With neither set, the
                 // row shows "Not Supported" and the CompactFlash modes 5 and 6 are not examined.
-                if ((g_pAdapterModelId[ADVANCED_PIO] & ((1 << PIO_MODE_4_SUPPORTED_BIT) | (1 << PIO_MODE_3_SUPPORTED_BIT))) == 0)
+                if ((identifyBuf[ADVANCED_PIO] & ((1 << PIO_MODE_4_SUPPORTED_BIT) | (1 << PIO_MODE_3_SUPPORTED_BIT))) == 0)
                 {
                     strTemp = sv_supported[0];
                 }
                 else
                 {
                     strTemp = "";
-                    if ((g_pAdapterModelId[ADVANCED_PIO] & (1 << PIO_MODE_3_SUPPORTED_BIT)) != 0)
+                    if ((identifyBuf[ADVANCED_PIO] & (1 << PIO_MODE_3_SUPPORTED_BIT)) != 0)
                         strTemp += "3,";
-                    if ((g_pAdapterModelId[ADVANCED_PIO] & (1 << PIO_MODE_4_SUPPORTED_BIT)) != 0)
+                    if ((identifyBuf[ADVANCED_PIO] & (1 << PIO_MODE_4_SUPPORTED_BIT)) != 0)
                         strTemp += "4,";
                     // Bits 2:0 of word 163 give the highest advanced PIO mode. A value of 2
                     // implies mode 5 as well, so both are appended.
-                    if ((g_pAdapterModelId[CF_ADVANCED_IDE] & ADV_PIO_MODE_MASK) == PIO_MODE_5_VALUE)
+                    if ((identifyBuf[CF_ADVANCED_IDE] & ADV_PIO_MODE_MASK) == PIO_MODE_5_VALUE)
                         strTemp += "5,";
-                    else if ((g_pAdapterModelId[CF_ADVANCED_IDE] & ADV_PIO_MODE_MASK) == PIO_MODE_6_VALUE)
+                    else if ((identifyBuf[CF_ADVANCED_IDE] & ADV_PIO_MODE_MASK) == PIO_MODE_6_VALUE)
                         strTemp += "5,6,";
 
                     // The mode 3 or 4 test above guarantees at least one entry, so the trailing
@@ -1276,44 +1274,44 @@ namespace ObtaRa
 
                 // Bits 8:6 of word 163 hold the selected PIO mode, compared after shifting the
                 // mode value by 6. Modes other than 5 or 6 add no row.
-                if ((BitConverter.ToUInt16(g_pAdapterModelId, CF_ADVANCED_IDE) & ADV_CURRENT_PIO_MODE_MASK) == (PIO_MODE_5_SELECTED_VALUE << 6))
+                if ((BitConverter.ToUInt16(identifyBuf, CF_ADVANCED_IDE) & ADV_CURRENT_PIO_MODE_MASK) == (PIO_MODE_5_SELECTED_VALUE << 6))
                 {
                     addSummaryRow(163, -1, 8, 6, WORD164_8_6, "5");
                 }
-                else if ((BitConverter.ToUInt16(g_pAdapterModelId, CF_ADVANCED_IDE) & ADV_CURRENT_PIO_MODE_MASK) == (PIO_MODE_6_SELECTED_VALUE << 6))
+                else if ((BitConverter.ToUInt16(identifyBuf, CF_ADVANCED_IDE) & ADV_CURRENT_PIO_MODE_MASK) == (PIO_MODE_6_SELECTED_VALUE << 6))
                 {
                     addSummaryRow(163, -1, 8, 6, WORD164_8_6, "6");
                 }
 
                 // The PIO data transfer cycle timing mode is the high byte of word 51.
-                strTemp = Convert.ToString(BitConverter.ToUInt16(g_pAdapterModelId, PIO_DATA_TIMING) >> 8);
+                strTemp = Convert.ToString(BitConverter.ToUInt16(identifyBuf, PIO_DATA_TIMING) >> 8);
                 addSummaryRow(51, -1, 8, -1, WORD51_8, strTemp);
-                strTemp = Convert.ToString(BitConverter.ToUInt16(g_pAdapterModelId, MIN_PIO_WITHOUT_IORDY));
+                strTemp = Convert.ToString(BitConverter.ToUInt16(identifyBuf, MIN_PIO_WITHOUT_IORDY));
 
                 addSummaryRow(67, WORD67, strTemp);
-                strTemp = Convert.ToString(BitConverter.ToUInt16(g_pAdapterModelId, MIN_PIO_WITH_IORDY));
+                strTemp = Convert.ToString(BitConverter.ToUInt16(identifyBuf, MIN_PIO_WITH_IORDY));
 
                 addSummaryRow(68, WORD68, strTemp);
 
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, CAPABILITIES_1) & (1 << IORDY_DISABLEABLE_BIT)) >> IORDY_DISABLEABLE_BIT);
-                strTemp = Convert.ToString(sv_yes_no_message[(int)data]);
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, CAPABILITIES_1) & (1 << IORDY_DISABLEABLE_BIT)) >> IORDY_DISABLEABLE_BIT);
+                strTemp = sv_yes_no_message[data];
 
                 addSummaryRow(49, -1, IORDY_DISABLEABLE_BIT, -1, WORD49_10, strTemp);
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, CAPABILITIES_1) & (1 << IORDY_SUPPORTED_BIT)) >> IORDY_SUPPORTED_BIT);
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, CAPABILITIES_1) & (1 << IORDY_SUPPORTED_BIT)) >> IORDY_SUPPORTED_BIT);
 
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                strTemp = sv_supported[data];
                 addSummaryRow(49, -1, IORDY_SUPPORTED_BIT, -1, WORD49_11, strTemp);
 
-                strTemp = String.Format("{0} (0x{1:x})", g_pAdapterModelId[ECC_BYTES], g_pAdapterModelId[ECC_BYTES]);
+                strTemp = String.Format("{0} (0x{1:x})", identifyBuf[ECC_BYTES], identifyBuf[ECC_BYTES]);
                 addSummaryRow(22, WORD22, strTemp);
 
                 // Bits 7:0 of word 47 give the maximum sectors per READ/WRITE MULTIPLE block. Zero
                 // means the commands are not supported, and then no count row is added.
-                if ((g_pAdapterModelId[RW_MULTIPLE_COMMANDS] & RW_MULTIPLE_VALUE_MASK) != 0)
+                if ((identifyBuf[RW_MULTIPLE_COMMANDS] & RW_MULTIPLE_VALUE_MASK) != 0)
                 {
                     strTemp = sv_supported[1];
                     addSummaryRow(47, WORD47, strTemp);
-                    strTemp = String.Format("{0} (0x{1:x})", (g_pAdapterModelId[RW_MULTIPLE_COMMANDS] & RW_MULTIPLE_VALUE_MASK), (g_pAdapterModelId[RW_MULTIPLE_COMMANDS] & RW_MULTIPLE_VALUE_MASK));
+                    strTemp = String.Format("{0} (0x{1:x})", (identifyBuf[RW_MULTIPLE_COMMANDS] & RW_MULTIPLE_VALUE_MASK), (identifyBuf[RW_MULTIPLE_COMMANDS] & RW_MULTIPLE_VALUE_MASK));
                     addSummaryRow(47, -1, 3, 0, WORD47_3_0, strTemp);
                 }
                 else
@@ -1324,58 +1322,58 @@ namespace ObtaRa
 
 
                 // TEST BIT 8 TO CHECK IF DATA IS VALID
-                if ((BitConverter.ToUInt16(g_pAdapterModelId, CURRENT_MULTIPLE_VALUES) & (1 << MULTIPLE_SETTING_VALID_BIT)) != 0)
+                if ((BitConverter.ToUInt16(identifyBuf, CURRENT_MULTIPLE_VALUES) & (1 << MULTIPLE_SETTING_VALID_BIT)) != 0)
                 {
                     // Bits 7:0 of word 59 are the current multiple-sector setting. They are shown
                     // only when bit 8 validates them.
-                    strTemp = String.Format("{0} (0x{1:x})", (g_pAdapterModelId[CURRENT_MULTIPLE_VALUES] & CURRENT_MULTIPLE_SETTING_MASK), (g_pAdapterModelId[CURRENT_MULTIPLE_VALUES] & CURRENT_MULTIPLE_SETTING_MASK));
+                    strTemp = String.Format("{0} (0x{1:x})", (identifyBuf[CURRENT_MULTIPLE_VALUES] & CURRENT_MULTIPLE_SETTING_MASK), (identifyBuf[CURRENT_MULTIPLE_VALUES] & CURRENT_MULTIPLE_SETTING_MASK));
                     addSummaryRow(59, -1, 7, 0, WORD59, strTemp);
                 }
 
 
                 // Bit 0 of word 48 is used directly as the 0/1 index.
-                data = (UInt16)(BitConverter.ToUInt16(g_pAdapterModelId, TRUSTED_FEATURE_SET) & (1 << TFS_SUPPORTED_BIT));
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                data = (UInt16)(BitConverter.ToUInt16(identifyBuf, TRUSTED_FEATURE_SET) & (1 << TFS_SUPPORTED_BIT));
+                strTemp = sv_supported[data];
                 addSummaryRow(48, -1, TFS_SUPPORTED_BIT, -1, WORD48_0, strTemp);
 
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, CAPABILITIES_1) & (1 << STANDBY_TIMER_VALUES_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, CAPABILITIES_1) & (1 << STANDBY_TIMER_VALUES_SUPPORTED_BIT))
                             >> STANDBY_TIMER_VALUES_SUPPORTED_BIT);
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                strTemp = sv_supported[data];
                 addSummaryRow(49, -1, STANDBY_TIMER_VALUES_SUPPORTED_BIT, -1, WORD49_13, strTemp);
                 // ataVersion comes from the major-version decode above. Version 6 or later is
                 // required before word 69 is decoded.
                 if (ataVersion >= 6)
                 {
                     addSummaryGroup(GROUP_ADDSUPPORT);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, ADDITIONAL_SUPPORTED) & (1 << CFAST_SPEC_SUPPORTED_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, ADDITIONAL_SUPPORTED) & (1 << CFAST_SPEC_SUPPORTED_BIT))
                                 >> CFAST_SPEC_SUPPORTED_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(69, -1, CFAST_SPEC_SUPPORTED_BIT, -1, WORD69_15, strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, ADDITIONAL_SUPPORTED) & (1 << DCO_DMA_SUPPORTED_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, ADDITIONAL_SUPPORTED) & (1 << DCO_DMA_SUPPORTED_BIT))
                                 >> DCO_DMA_SUPPORTED_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(69, -1, DCO_DMA_SUPPORTED_BIT, -1, WORD69_12, strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, ADDITIONAL_SUPPORTED) & (1 << READ_BUFFER_DMA_SUPPORTED_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, ADDITIONAL_SUPPORTED) & (1 << READ_BUFFER_DMA_SUPPORTED_BIT))
                                 >> READ_BUFFER_DMA_SUPPORTED_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(69, -1, READ_BUFFER_DMA_SUPPORTED_BIT, -1, WORD69_11, strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, ADDITIONAL_SUPPORTED) & (1 << WRITE_BUFFER_DMA_SUPPORTED_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, ADDITIONAL_SUPPORTED) & (1 << WRITE_BUFFER_DMA_SUPPORTED_BIT))
                                 >> WRITE_BUFFER_DMA_SUPPORTED_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(69, -1, WRITE_BUFFER_DMA_SUPPORTED_BIT, -1, WORD69_10, strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, ADDITIONAL_SUPPORTED) & (1 << SET_MAX_DMA_SUPPORTED_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, ADDITIONAL_SUPPORTED) & (1 << SET_MAX_DMA_SUPPORTED_BIT))
                                 >> SET_MAX_DMA_SUPPORTED_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(69, -1, SET_MAX_DMA_SUPPORTED_BIT, -1, WORD69_9, strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, ADDITIONAL_SUPPORTED) & (1 << DL_MICROCODE_DMA_SUPPORTED_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, ADDITIONAL_SUPPORTED) & (1 << DL_MICROCODE_DMA_SUPPORTED_BIT))
                                 >> DL_MICROCODE_DMA_SUPPORTED_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(69, -1, DL_MICROCODE_DMA_SUPPORTED_BIT, -1, WORD69_8, strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, ADDITIONAL_SUPPORTED) & (1 << EDRIVE_SUPPORTED_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, ADDITIONAL_SUPPORTED) & (1 << EDRIVE_SUPPORTED_BIT))
                                 >> EDRIVE_SUPPORTED_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(69, -1, EDRIVE_SUPPORTED_BIT, -1, WORD69_7, strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, ADDITIONAL_SUPPORTED) & (1 << OPTIONAL_ATA_28BIT_SUPPORTED_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, ADDITIONAL_SUPPORTED) & (1 << OPTIONAL_ATA_28BIT_SUPPORTED_BIT))
                                 >> OPTIONAL_ATA_28BIT_SUPPORTED_BIT);
                     // Bit 6 of word 69 is inverted relative to the other flags here, so the index
                     // is flipped. A set bit displays "Not Supported" and a clear bit displays
@@ -1384,294 +1382,294 @@ namespace ObtaRa
                         data = 1;
                     else if (data == 1)
                         data = 0;
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(69, -1, OPTIONAL_ATA_28BIT_SUPPORTED_BIT, -1, WORD69_6, strTemp);
                 }
 
                 addSummaryGroup(GROUP_COMMMANDSETSUPPORT);
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SET_SUPPORTED) & (1 << NOP_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SET_SUPPORTED) & (1 << NOP_SUPPORTED_BIT))
                             >> NOP_SUPPORTED_BIT);
 
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                strTemp = sv_supported[data];
                 addSummaryRow(82, -1, NOP_SUPPORTED_BIT, -1, "NOP Command", strTemp);
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SET_SUPPORTED) & (1 << READ_BUFFER_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SET_SUPPORTED) & (1 << READ_BUFFER_SUPPORTED_BIT))
                             >> READ_BUFFER_SUPPORTED_BIT);
 
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                strTemp = sv_supported[data];
                 addSummaryRow(82, -1, READ_BUFFER_SUPPORTED_BIT, -1, "READ BUFFER Command", strTemp);
 
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SET_SUPPORTED) & (1 << WRITE_BUFFER_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SET_SUPPORTED) & (1 << WRITE_BUFFER_SUPPORTED_BIT))
                             >> WRITE_BUFFER_SUPPORTED_BIT);
 
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                strTemp = sv_supported[data];
                 addSummaryRow(82, -1, WRITE_BUFFER_SUPPORTED_BIT, -1, "WRITE BUFFER Command", strTemp);
 
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SET_SUPPORTED) & (1 << HPA_FEATURE_SET_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SET_SUPPORTED) & (1 << HPA_FEATURE_SET_SUPPORTED_BIT))
                             >> HPA_FEATURE_SET_SUPPORTED_BIT);
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                strTemp = sv_supported[data];
                 addSummaryRow(82, -1, HPA_FEATURE_SET_SUPPORTED_BIT, -1, "Host Protected Area (HPA) Feature Set", strTemp);
 
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SET_SUPPORTED) & (1 << DEVICE_RESET_COMMAND_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SET_SUPPORTED) & (1 << DEVICE_RESET_COMMAND_SUPPORTED_BIT))
                             >> DEVICE_RESET_COMMAND_SUPPORTED_BIT);
 
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                strTemp = sv_supported[data];
                 addSummaryRow(82, -1, DEVICE_RESET_COMMAND_SUPPORTED_BIT, -1, "DEVICE RESET Command", strTemp);
 
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SET_SUPPORTED) & (1 << SERVICE_INT_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SET_SUPPORTED) & (1 << SERVICE_INT_SUPPORTED_BIT))
                             >> SERVICE_INT_SUPPORTED_BIT);
 
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                strTemp = sv_supported[data];
                 addSummaryRow(82, -1, SERVICE_INT_SUPPORTED_BIT, -1, "SERVICE Interrupt", strTemp);
 
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SET_SUPPORTED) & (1 << RELEASE_INT_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SET_SUPPORTED) & (1 << RELEASE_INT_SUPPORTED_BIT))
                             >> RELEASE_INT_SUPPORTED_BIT);
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                strTemp = sv_supported[data];
                 addSummaryRow(82, -1, RELEASE_INT_SUPPORTED_BIT, -1, "Release Interrupt", strTemp);
 
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SET_SUPPORTED) & (1 << READ_LOOK_AHEAD_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SET_SUPPORTED) & (1 << READ_LOOK_AHEAD_SUPPORTED_BIT))
                             >> READ_LOOK_AHEAD_SUPPORTED_BIT);
 
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                strTemp = sv_supported[data];
                 addSummaryRow(82, -1, READ_LOOK_AHEAD_SUPPORTED_BIT, -1, "Look-Ahead", strTemp);
 
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SET_SUPPORTED) & (1 << WRITE_CACHE_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SET_SUPPORTED) & (1 << WRITE_CACHE_SUPPORTED_BIT))
                             >> WRITE_CACHE_SUPPORTED_BIT);
 
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                strTemp = sv_supported[data];
                 addSummaryRow(82, -1, WRITE_CACHE_SUPPORTED_BIT, -1, "Write Cache", strTemp);
 
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SET_SUPPORTED) & (1 << POWER_MANAGEMENT_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SET_SUPPORTED) & (1 << POWER_MANAGEMENT_SUPPORTED_BIT))
                             >> POWER_MANAGEMENT_SUPPORTED_BIT);
 
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                strTemp = sv_supported[data];
                 addSummaryRow(82, -1, POWER_MANAGEMENT_SUPPORTED_BIT, -1, "Power Management Feature Set", strTemp);
 
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SET_SUPPORTED) & (1 << REMOVABLE_MEDIA_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SET_SUPPORTED) & (1 << REMOVABLE_MEDIA_SUPPORTED_BIT))
                             >> REMOVABLE_MEDIA_SUPPORTED_BIT);
 
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                strTemp = sv_supported[data];
                 addSummaryRow(82, -1, REMOVABLE_MEDIA_SUPPORTED_BIT, -1, WORD82_2, strTemp);
 
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SET_SUPPORTED) & (1 << SECURITY_MODE_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SET_SUPPORTED) & (1 << SECURITY_MODE_SUPPORTED_BIT))
                             >> SECURITY_MODE_SUPPORTED_BIT);
 
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                strTemp = sv_supported[data];
                 addSummaryRow(82, -1, SECURITY_MODE_SUPPORTED_BIT, -1, "Security Mode Feature Set", strTemp);
 
                 // Bit 0 needs no shift, because masking alone already yields 0 or 1.
-                data = (UInt16)(BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SET_SUPPORTED) & (1 << SMART_FEATURE_SUPPORTED_BIT));
+                data = (UInt16)(BitConverter.ToUInt16(identifyBuf, COMMAND_SET_SUPPORTED) & (1 << SMART_FEATURE_SUPPORTED_BIT));
 
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                strTemp = sv_supported[data];
                 addSummaryRow(82, -1, SMART_FEATURE_SUPPORTED_BIT, -1, "S.M.A.R.T. Feature Set", strTemp);
 
-                data = (UInt16)(BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SETS_SUPPORTED) & (1 << DOWNLOAD_MICROCODE_SUPPORTED_BIT));
+                data = (UInt16)(BitConverter.ToUInt16(identifyBuf, COMMAND_SETS_SUPPORTED) & (1 << DOWNLOAD_MICROCODE_SUPPORTED_BIT));
 
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                strTemp = sv_supported[data];
                 addSummaryRow(83, -1, DOWNLOAD_MICROCODE_SUPPORTED_BIT, -1, "DOWNLOAD MICROCODE Command", strTemp);
 
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SETS_SUPPORTED) & (1 << TCQ_FEATURE_SET_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SETS_SUPPORTED) & (1 << TCQ_FEATURE_SET_SUPPORTED_BIT))
                             >> TCQ_FEATURE_SET_SUPPORTED_BIT);
 
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                strTemp = sv_supported[data];
                 addSummaryRow(83, -1, TCQ_FEATURE_SET_SUPPORTED_BIT, -1, WORD83_1, strTemp);
 
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SETS_SUPPORTED) & (1 << CFA_FEATURE_SET_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SETS_SUPPORTED) & (1 << CFA_FEATURE_SET_SUPPORTED_BIT))
                             >> CFA_FEATURE_SET_SUPPORTED_BIT);
 
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                strTemp = sv_supported[data];
                 addSummaryRow(83, -1, CFA_FEATURE_SET_SUPPORTED_BIT, -1, "CFA Feature Set", strTemp);
 
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SETS_SUPPORTED) & (1 << APM_FEATURE_SET_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SETS_SUPPORTED) & (1 << APM_FEATURE_SET_SUPPORTED_BIT))
                             >> APM_FEATURE_SET_SUPPORTED_BIT);
 
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                strTemp = sv_supported[data];
                 addSummaryRow(83, -1, APM_FEATURE_SET_SUPPORTED_BIT, -1, "APM-Advanced Power Management Feature Set", strTemp);
 
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SETS_SUPPORTED) & (1 << PUIS_FEATURE_SET_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SETS_SUPPORTED) & (1 << PUIS_FEATURE_SET_SUPPORTED_BIT))
                             >> PUIS_FEATURE_SET_SUPPORTED_BIT);
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                strTemp = sv_supported[data];
                 addSummaryRow(83, -1, PUIS_FEATURE_SET_SUPPORTED_BIT, -1, "PUIS-Powerup in Standby Feature Set", strTemp);
 
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SETS_SUPPORTED) & (1 << SET_MAX_SECURITY_EXT_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SETS_SUPPORTED) & (1 << SET_MAX_SECURITY_EXT_SUPPORTED_BIT))
                             >> SET_MAX_SECURITY_EXT_SUPPORTED_BIT);
 
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                strTemp = sv_supported[data];
                 addSummaryRow(83, -1, SET_MAX_SECURITY_EXT_SUPPORTED_BIT, -1, "SET MAX Security Extension", strTemp);
 
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SETS_SUPPORTED) & (1 << AAM_FEATURE_SET_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SETS_SUPPORTED) & (1 << AAM_FEATURE_SET_SUPPORTED_BIT))
                             >> AAM_FEATURE_SET_SUPPORTED_BIT);
 
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                strTemp = sv_supported[data];
                 addSummaryRow(83, -1, AAM_FEATURE_SET_SUPPORTED_BIT, -1, "AAM-Automatic Acoustic Management", strTemp);
 
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SETS_SUPPORTED) & (1 << ADDR_48_BIT_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SETS_SUPPORTED) & (1 << ADDR_48_BIT_SUPPORTED_BIT))
                             >> ADDR_48_BIT_SUPPORTED_BIT);
 
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                strTemp = sv_supported[data];
                 addSummaryRow(83, -1, ADDR_48_BIT_SUPPORTED_BIT, -1, "48-bit Feature Set", strTemp);
 
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SETS_SUPPORTED) & (1 << DCO_FEATURE_SET_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SETS_SUPPORTED) & (1 << DCO_FEATURE_SET_SUPPORTED_BIT))
                             >> DCO_FEATURE_SET_SUPPORTED_BIT);
 
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                strTemp = sv_supported[data];
                 addSummaryRow(83, -1, DCO_FEATURE_SET_SUPPORTED_BIT, -1, "DCO-Device Overlay Feature Set", strTemp);
 
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SETS_SUPPORTED) & (1 << FLUSH_CACHE_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SETS_SUPPORTED) & (1 << FLUSH_CACHE_SUPPORTED_BIT))
                             >> FLUSH_CACHE_SUPPORTED_BIT);
 
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                strTemp = sv_supported[data];
                 addSummaryRow(83, -1, FLUSH_CACHE_SUPPORTED_BIT, -1, "Flush Cache Command", strTemp);
 
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SETS_SUPPORTED) & (1 << FLUSH_CACHE_EXT_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SETS_SUPPORTED) & (1 << FLUSH_CACHE_EXT_SUPPORTED_BIT))
                             >> FLUSH_CACHE_EXT_SUPPORTED_BIT);
 
-                strTemp = Convert.ToString(sv_supported[(int)data]);
+                strTemp = sv_supported[data];
                 addSummaryRow(83, -1, FLUSH_CACHE_EXT_SUPPORTED_BIT, -1, "Flush Cache Ext Command", strTemp);
 
                 // Word 84 is only meaningful when bit 14 is set and bit 15 is clear. Masking both
                 // bits and requiring exactly bit 14 rejects words that read as 0x0000 or 0xFFFF.
-                if ((ataVersion >= 6) && ((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SET_FEATURE_SUPPORTED) & ((1 << EXT_COMMAND_SETS_VALID_BIT) | (1 << COMMAND_SET_FEATURE_BIT_14)))
+                if ((ataVersion >= 6) && ((BitConverter.ToUInt16(identifyBuf, COMMAND_SET_FEATURE_SUPPORTED) & ((1 << EXT_COMMAND_SETS_VALID_BIT) | (1 << COMMAND_SET_FEATURE_BIT_14)))
                                                                         == (1 << COMMAND_SET_FEATURE_BIT_14)))
                 {
                     addSummaryGroup(GROUP_FEATUREEXTSUPPORT);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SET_FEATURE_SUPPORTED) & (1 << WWN_SUPPORTED_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SET_FEATURE_SUPPORTED) & (1 << WWN_SUPPORTED_BIT))
                                 >> WWN_SUPPORTED_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(84, -1, WWN_SUPPORTED_BIT, -1, WORD84_8, strTemp);
 
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SET_FEATURE_SUPPORTED) & (1 << FUA_EXT_SUPPORTED_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SET_FEATURE_SUPPORTED) & (1 << FUA_EXT_SUPPORTED_BIT))
                                 >> FUA_EXT_SUPPORTED_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(84, -1, FUA_EXT_SUPPORTED_BIT, -1, WORD84_6, strTemp);
 
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SET_FEATURE_SUPPORTED) & (1 << GPL_FEATURE_SET_SUPPORTED_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SET_FEATURE_SUPPORTED) & (1 << GPL_FEATURE_SET_SUPPORTED_BIT))
                                 >> GPL_FEATURE_SET_SUPPORTED_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(84, -1, GPL_FEATURE_SET_SUPPORTED_BIT, -1, WORD84_5, strTemp);
 
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SET_FEATURE_SUPPORTED) & (1 << MEDIA_CARD_PASS_THRU_SUPPORTED_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SET_FEATURE_SUPPORTED) & (1 << MEDIA_CARD_PASS_THRU_SUPPORTED_BIT))
                                 >> MEDIA_CARD_PASS_THRU_SUPPORTED_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(84, -1, MEDIA_CARD_PASS_THRU_SUPPORTED_BIT, -1, WORD84_3, strTemp);
 
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SET_FEATURE_SUPPORTED) & (1 << MEDIA_SERIAL_NUMBER_SUPPORTED_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SET_FEATURE_SUPPORTED) & (1 << MEDIA_SERIAL_NUMBER_SUPPORTED_BIT))
                                 >> MEDIA_SERIAL_NUMBER_SUPPORTED_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(84, -1, MEDIA_SERIAL_NUMBER_SUPPORTED_BIT, -1, WORD84_2, strTemp);
 
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SET_FEATURE_SUPPORTED) & (1 << SMART_SELF_TEST_SUPPORTED_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, COMMAND_SET_FEATURE_SUPPORTED) & (1 << SMART_SELF_TEST_SUPPORTED_BIT))
                                 >> SMART_SELF_TEST_SUPPORTED_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(84, -1, SMART_SELF_TEST_SUPPORTED_BIT, -1, WORD84_1, strTemp);
 
-                    data = (UInt16)(BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SET_FEATURE_SUPPORTED) & (1 << SMART_ERROR_LOGGING_SUPPORTED_BIT));
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    data = (UInt16)(BitConverter.ToUInt16(identifyBuf, COMMAND_SET_FEATURE_SUPPORTED) & (1 << SMART_ERROR_LOGGING_SUPPORTED_BIT));
+                    strTemp = sv_supported[data];
                     addSummaryRow(84, -1, SMART_ERROR_LOGGING_SUPPORTED_BIT, -1, WORD84_0, strTemp);
                 }
                 // The same bit 14 set and bit 15 clear rule validates word 87. That word gates
                 // both the word 85 "enabled" group and the word 86 group below.
-                if ((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SET_FEATURE_DEFAULT) & ((1 << EXT_COMMAND_SETS_VALID_BIT) | (1 << COMMAND_SET_FEATURE2_BIT_14)))
+                if ((BitConverter.ToUInt16(identifyBuf, COMMAND_SET_FEATURE_DEFAULT) & ((1 << EXT_COMMAND_SETS_VALID_BIT) | (1 << COMMAND_SET_FEATURE2_BIT_14)))
                                                                         == (1 << COMMAND_SET_FEATURE2_BIT_14))
                 {
                     addSummaryGroup(GROUP_COMMMANDSETENABLED);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SET_FEATURE_ENABLED1) & (1 << NOP_SUPPORTED1_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SET_FEATURE_ENABLED1) & (1 << NOP_SUPPORTED1_BIT))
                                 >> NOP_SUPPORTED1_BIT);
-                    strTemp = Convert.ToString(sv_enabled[(int)data]);
+                    strTemp = sv_enabled[data];
                     addSummaryRow(85, -1, NOP_SUPPORTED1_BIT, -1, "NOP Command", strTemp);
 
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SET_FEATURE_ENABLED1) & (1 << READ_BUFFER_SUPPORTED1_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SET_FEATURE_ENABLED1) & (1 << READ_BUFFER_SUPPORTED1_BIT))
                                 >> READ_BUFFER_SUPPORTED1_BIT);
-                    strTemp = Convert.ToString(sv_enabled[(int)data]);
+                    strTemp = sv_enabled[data];
                     addSummaryRow(85, -1, READ_BUFFER_SUPPORTED1_BIT, -1, "READ BUFFER Command", strTemp);
 
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SET_FEATURE_ENABLED1) & (1 << WRITE_BUFFER_SUPPORTED1_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SET_FEATURE_ENABLED1) & (1 << WRITE_BUFFER_SUPPORTED1_BIT))
                                 >> WRITE_BUFFER_SUPPORTED1_BIT);
-                    strTemp = Convert.ToString(sv_enabled[(int)data]);
+                    strTemp = sv_enabled[data];
                     addSummaryRow(85, -1, WRITE_BUFFER_SUPPORTED1_BIT, -1, "WRITE BUFFER Command", strTemp);
 
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SET_FEATURE_ENABLED1) & (1 << HPA_FEATURE_SET_SUPPORTED1_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SET_FEATURE_ENABLED1) & (1 << HPA_FEATURE_SET_SUPPORTED1_BIT))
                                 >> HPA_FEATURE_SET_SUPPORTED1_BIT);
-                    strTemp = Convert.ToString(sv_enabled[(int)data]);
+                    strTemp = sv_enabled[data];
                     addSummaryRow(85, -1, HPA_FEATURE_SET_SUPPORTED1_BIT, -1, "Host Protected Area (HPA) Feature Set", strTemp);
 
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SET_FEATURE_ENABLED1) & (1 << DEVICE_RESET_COMMAND_SUPPORTED1_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SET_FEATURE_ENABLED1) & (1 << DEVICE_RESET_COMMAND_SUPPORTED1_BIT))
                                 >> DEVICE_RESET_COMMAND_SUPPORTED1_BIT);
-                    strTemp = Convert.ToString(sv_enabled[(int)data]);
+                    strTemp = sv_enabled[data];
                     addSummaryRow(85, -1, DEVICE_RESET_COMMAND_SUPPORTED1_BIT, -1, "DEVICE RESET Command", strTemp);
 
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SET_FEATURE_ENABLED1) & (1 << SERVICE_INT_ENABLED1_BIT)) 
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SET_FEATURE_ENABLED1) & (1 << SERVICE_INT_ENABLED1_BIT)) 
                                 >> SERVICE_INT_ENABLED1_BIT);
-                    strTemp = Convert.ToString(sv_enabled[(int)data]);
+                    strTemp = sv_enabled[data];
                     addSummaryRow(85, -1, SERVICE_INT_ENABLED1_BIT, -1, "SERVICE Interrupt", strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SET_FEATURE_ENABLED1) & (1 << RELEASE_INT_ENABLED1_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SET_FEATURE_ENABLED1) & (1 << RELEASE_INT_ENABLED1_BIT))
                                 >> RELEASE_INT_ENABLED1_BIT);
-                    strTemp = Convert.ToString(sv_enabled[(int)data]);
+                    strTemp = sv_enabled[data];
                     addSummaryRow(85, -1, RELEASE_INT_ENABLED1_BIT, -1, "Release Interrupt", strTemp);
 
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SET_FEATURE_ENABLED1) & (1 << READ_LOOK_AHEAD_ENABLED1_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SET_FEATURE_ENABLED1) & (1 << READ_LOOK_AHEAD_ENABLED1_BIT))
                                 >> READ_LOOK_AHEAD_ENABLED1_BIT);
-                    strTemp = Convert.ToString(sv_enabled[(int)data]);
+                    strTemp = sv_enabled[data];
                     addSummaryRow(85, -1, READ_LOOK_AHEAD_ENABLED1_BIT, -1, "Look-Ahead", strTemp);
 
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SET_FEATURE_ENABLED1) & (1 << WRITE_CACHE_ENABLED1_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SET_FEATURE_ENABLED1) & (1 << WRITE_CACHE_ENABLED1_BIT))
                                 >> WRITE_CACHE_ENABLED1_BIT);
-                    strTemp = Convert.ToString(sv_enabled[(int)data]);
+                    strTemp = sv_enabled[data];
                     addSummaryRow(85, -1, WRITE_CACHE_ENABLED1_BIT, -1, "Write Cache", strTemp);
 
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SET_FEATURE_ENABLED1) & (1 << POWER_MANAGEMENT_SUPPORTED1_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SET_FEATURE_ENABLED1) & (1 << POWER_MANAGEMENT_SUPPORTED1_BIT))
                                 >> POWER_MANAGEMENT_SUPPORTED1_BIT);
-                    strTemp = Convert.ToString(sv_enabled[(int)data]);
+                    strTemp = sv_enabled[data];
                     addSummaryRow(85, -1, POWER_MANAGEMENT_SUPPORTED1_BIT, -1, "Power Management Feature Set", strTemp);
 
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SET_FEATURE_ENABLED1) & (1 << SECURITY_MODE_ENABLED1_BIT)) 
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SET_FEATURE_ENABLED1) & (1 << SECURITY_MODE_ENABLED1_BIT)) 
                                 >> SECURITY_MODE_ENABLED1_BIT);
-                    strTemp = Convert.ToString(sv_enabled[(int)data]);
+                    strTemp = sv_enabled[data];
                     addSummaryRow(85, -1, SECURITY_MODE_ENABLED1_BIT, -1, "Security Mode Feature Set", strTemp);
 
-                    data = (UInt16)(BitConverter.ToUInt16(g_pAdapterModelId, SET_FEATURE_ENABLED1) & (1 << SMART_FEATURE_ENABLED1_BIT));
+                    data = (UInt16)(BitConverter.ToUInt16(identifyBuf, SET_FEATURE_ENABLED1) & (1 << SMART_FEATURE_ENABLED1_BIT));
 
-                    strTemp = Convert.ToString(sv_enabled[(int)data]);
+                    strTemp = sv_enabled[data];
                     addSummaryRow(85, -1, SMART_FEATURE_ENABLED1_BIT, -1, "S.M.A.R.T. Feature Set", strTemp);
                     addSummaryGroup(GROUP_COMMMANDSETSSUPPORT);
-                    data = (UInt16)(BitConverter.ToUInt16(g_pAdapterModelId, SET_FEATURE_ENABLED2) & (1 << DOWNLOAD_MICROCODE_SUPPORTED2_BIT));
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    data = (UInt16)(BitConverter.ToUInt16(identifyBuf, SET_FEATURE_ENABLED2) & (1 << DOWNLOAD_MICROCODE_SUPPORTED2_BIT));
+                    strTemp = sv_supported[data];
                     addSummaryRow(86, -1, DOWNLOAD_MICROCODE_SUPPORTED2_BIT, -1, "DOWNLOAD MICROCODE Command", strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SET_FEATURE_ENABLED2) & (1 << CFA_FEATURE_SET_SUPPORTED2_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SET_FEATURE_ENABLED2) & (1 << CFA_FEATURE_SET_SUPPORTED2_BIT))
                                 >> CFA_FEATURE_SET_SUPPORTED2_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(86, -1, CFA_FEATURE_SET_SUPPORTED2_BIT, -1, "CFA Feature Set", strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SET_FEATURE_ENABLED2) & (1 << APM_FEATURE_SET_ENABLED2_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SET_FEATURE_ENABLED2) & (1 << APM_FEATURE_SET_ENABLED2_BIT))
                                 >> APM_FEATURE_SET_ENABLED2_BIT);
-                    strTemp = Convert.ToString(sv_enabled[(int)data]);
+                    strTemp = sv_enabled[data];
                     addSummaryRow(86, -1, APM_FEATURE_SET_ENABLED2_BIT, -1, "APM-Advanced Power Management Feature Set", strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SET_FEATURE_ENABLED2) & (1 << PUIS_FEATURE_SET_ENABLED2_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SET_FEATURE_ENABLED2) & (1 << PUIS_FEATURE_SET_ENABLED2_BIT))
                                 >> PUIS_FEATURE_SET_ENABLED2_BIT);
-                    strTemp = Convert.ToString(sv_enabled[(int)data]);
+                    strTemp = sv_enabled[data];
                     addSummaryRow(86, -1, PUIS_FEATURE_SET_ENABLED2_BIT, -1, "PUIS-Powerup in Standby Feature Set", strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SET_FEATURE_ENABLED2) & (1 << SET_MAX_SECURITY_EXT_ENABLED2_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SET_FEATURE_ENABLED2) & (1 << SET_MAX_SECURITY_EXT_ENABLED2_BIT))
                                 >> SET_MAX_SECURITY_EXT_ENABLED2_BIT);
-                    strTemp = Convert.ToString(sv_enabled[(int)data]);
+                    strTemp = sv_enabled[data];
                     addSummaryRow(86, -1, SET_MAX_SECURITY_EXT_ENABLED2_BIT, -1, "SET MAX Security Extension", strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SET_FEATURE_ENABLED2) & (1 << AAM_FEATURE_SET_ENABLED2_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SET_FEATURE_ENABLED2) & (1 << AAM_FEATURE_SET_ENABLED2_BIT))
                                 >> AAM_FEATURE_SET_ENABLED2_BIT);
-                    strTemp = Convert.ToString(sv_enabled[(int)data]);
+                    strTemp = sv_enabled[data];
                     addSummaryRow(86, -1, AAM_FEATURE_SET_ENABLED2_BIT, -1, "AAM-Automatic Acoustic Management", strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SET_FEATURE_ENABLED2) & (1 << ADDR_48_BIT_SUPPORTED2_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SET_FEATURE_ENABLED2) & (1 << ADDR_48_BIT_SUPPORTED2_BIT))
                                 >> ADDR_48_BIT_SUPPORTED2_BIT);
 
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(86, -1, ADDR_48_BIT_SUPPORTED2_BIT, -1, "48-bit Feature Set", strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SET_FEATURE_ENABLED2) & (1 << DCO_FEATURE_SET_SUPPORTED2_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SET_FEATURE_ENABLED2) & (1 << DCO_FEATURE_SET_SUPPORTED2_BIT))
                                 >> DCO_FEATURE_SET_SUPPORTED2_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(86, -1, DCO_FEATURE_SET_SUPPORTED2_BIT, -1, "DCO-Device Overlay Feature Set", strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SET_FEATURE_ENABLED2) & (1 << FLUSH_CACHE_SUPPORTED2_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SET_FEATURE_ENABLED2) & (1 << FLUSH_CACHE_SUPPORTED2_BIT))
                                 >> FLUSH_CACHE_SUPPORTED2_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(86, -1, FLUSH_CACHE_SUPPORTED2_BIT, -1, "Flush Cache Command", strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SET_FEATURE_ENABLED2) & (1 << FLUSH_CACHE_EXT_SUPPORTED2_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SET_FEATURE_ENABLED2) & (1 << FLUSH_CACHE_EXT_SUPPORTED2_BIT))
                                 >> FLUSH_CACHE_EXT_SUPPORTED2_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(86, -1, FLUSH_CACHE_EXT_SUPPORTED2_BIT, -1, "Flush Cache Ext Command", strTemp);
                 }
 
@@ -1679,7 +1677,7 @@ namespace ObtaRa
                 // only for ATA/ATAPI-7 and later.
                 if (ataVersion >= 7)
                 {
-                    data = BitConverter.ToUInt16(g_pAdapterModelId, 4);
+                    data = BitConverter.ToUInt16(identifyBuf, 4);
                     // Word 2 is compared against four fixed specific-configuration codes. Any
                     // other value, including zero, adds no row.
                     if ((data == 0x37c8) || (data == 0x738c) || (data == 0x8c73) || (data == 0xc837))
@@ -1687,7 +1685,7 @@ namespace ObtaRa
                         strTemp = String.Format("{0:x4}, Required/ID incomplete", data);
                         addSummaryRow(2, WORD2, strTemp);
                     }
-                    data = (UInt16)(g_pAdapterModelId[DEVICE_NOMINAL_FORM_FACTOR] & FORM_FACTOR_MASK);
+                    data = (UInt16)(identifyBuf[DEVICE_NOMINAL_FORM_FACTOR] & FORM_FACTOR_MASK);
                     if (data == NO_FORM_FACTOR_VALUE)
                     {
                         strTemp = String.Format("{0:x4}, Not Reported", data);
@@ -1716,27 +1714,27 @@ namespace ObtaRa
                     {
                         strTemp = String.Format("{0:x4}", data);
                     }
-                    addSummaryRow(COMMAND_SET_FEATURE_SUPPORTED, WORD168, strTemp);
+                    addSummaryRow(168, WORD168, strTemp);
                     // The WWN rows are shown only when word 84 bit 8 says a world-wide name is
                     // present. Without it, words 108 to 111 are not decoded.
-                    if ((BitConverter.ToUInt16(g_pAdapterModelId, COMMAND_SET_FEATURE_SUPPORTED) & (1 << WWN_SUPPORTED_BIT)) != 0)
+                    if ((BitConverter.ToUInt16(identifyBuf, COMMAND_SET_FEATURE_SUPPORTED) & (1 << WWN_SUPPORTED_BIT)) != 0)
                     {
                         // The top nibble of word 108 is the WWN naming-authority field, shifted
                         // down to a single hex digit.
-                        strTemp = String.Format("0x{0:X}", (BitConverter.ToUInt16(g_pAdapterModelId, WWN1) & 0xF000) >> 12);
-                        addSummaryRow(NUM_OF_CURRENT_CYLINDERS, -1, 15, 12, WORD108_15_12, strTemp);
-                        ushort w108 = BitConverter.ToUInt16(g_pAdapterModelId, WWN1);
-                        ushort w109 = BitConverter.ToUInt16(g_pAdapterModelId, WWN2);
+                        strTemp = String.Format("0x{0:X}", (BitConverter.ToUInt16(identifyBuf, WWN1) & 0xF000) >> 12);
+                        addSummaryRow(108, -1, 15, 12, WORD108_15_12, strTemp);
+                        ushort w108 = BitConverter.ToUInt16(identifyBuf, WWN1);
+                        ushort w109 = BitConverter.ToUInt16(identifyBuf, WWN2);
                         uint upper = (uint)((w108 & 0x0fff) << 12);
                         ushort lower = (ushort)((w109 & 0xfff0) >> 4);
-                        uint w108_109 = (uint)(upper | lower);
+                        uint w108_109 = upper | lower;
                         strTemp = String.Format("0x{0:X}", w108_109);
-                        addSummaryRow(NUM_OF_CURRENT_CYLINDERS, 109, -1, -1, WORD109, strTemp);
+                        addSummaryRow(108, 109, -1, -1, WORD109, strTemp);
                         // The 36-bit identifier is built from three parts: the low nibble of word
                         // 109 followed by all of words 110 and 111. Each of the two full words is
                         // padded to four hex digits so that leading zeros are kept. For example,
                         // 0x5, 0x0012 and 0xABCD print as 0x50012ABCD.
-                        strTemp = String.Format("0x{0:X}{1:X4}{2:X4}", BitConverter.ToUInt16(g_pAdapterModelId, WWN2) & 0x000F, BitConverter.ToUInt16(g_pAdapterModelId, WWN3), BitConverter.ToUInt16(g_pAdapterModelId, WWN4));
+                        strTemp = String.Format("0x{0:X}{1:X4}{2:X4}", BitConverter.ToUInt16(identifyBuf, WWN2) & 0x000F, BitConverter.ToUInt16(identifyBuf, WWN3), BitConverter.ToUInt16(identifyBuf, WWN4));
                         addSummaryRow(109, 111, -1, -1, WORD111, strTemp);
 
                     }
@@ -1744,24 +1742,24 @@ namespace ObtaRa
                     addSummaryGroup("TRIM");
                     // The TRIM group header is always added for ATA-7 and later, even when TRIM is
                     // unsupported.
-                    if ((BitConverter.ToUInt16(g_pAdapterModelId, DATA_SET_MANAGEMENT_SUPPORTED) & (1 << TRIM_BIT_SUPPORTED_BIT)) != 0)
+                    if ((BitConverter.ToUInt16(identifyBuf, DATA_SET_MANAGEMENT_SUPPORTED) & (1 << TRIM_BIT_SUPPORTED_BIT)) != 0)
                     {
                         addSummaryRow(169, -1, TRIM_BIT_SUPPORTED_BIT, -1, WORD169_0, sv_supported[1]);
-                        data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, ADDITIONAL_SUPPORTED) & (1 << DETERMINISTIC_READ_SUPPORTED_BIT))
+                        data = (UInt16)((BitConverter.ToUInt16(identifyBuf, ADDITIONAL_SUPPORTED) & (1 << DETERMINISTIC_READ_SUPPORTED_BIT))
                                     >> DETERMINISTIC_READ_SUPPORTED_BIT);
-                        strTemp = Convert.ToString(sv_supported[(int)data]);
+                        strTemp = sv_supported[data];
                         addSummaryRow(69, -1, DETERMINISTIC_READ_SUPPORTED_BIT, -1, WORD69_14, strTemp);
                         // "Read zeros after TRIM" is shown only when deterministic read after TRIM
                         // is supported, because the first bit depends on the second.
-                        if ((BitConverter.ToUInt16(g_pAdapterModelId, ADDITIONAL_SUPPORTED) & (1 << DETERMINISTIC_READ_SUPPORTED_BIT)) != 0)
+                        if ((BitConverter.ToUInt16(identifyBuf, ADDITIONAL_SUPPORTED) & (1 << DETERMINISTIC_READ_SUPPORTED_BIT)) != 0)
                         {
-                            data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, ADDITIONAL_SUPPORTED) & (1 << READ_0_AFTER_TRIM_SUPPORTED_BIT))
+                            data = (UInt16)((BitConverter.ToUInt16(identifyBuf, ADDITIONAL_SUPPORTED) & (1 << READ_0_AFTER_TRIM_SUPPORTED_BIT))
                                         >> READ_0_AFTER_TRIM_SUPPORTED_BIT);
-                            strTemp = Convert.ToString(sv_supported[(int)data]);
+                            strTemp = sv_supported[data];
                             addSummaryRow(69, -1, READ_0_AFTER_TRIM_SUPPORTED_BIT, -1, WORD69_5, strTemp);
                         }
 
-                        strTemp = Convert.ToString(BitConverter.ToUInt16(g_pAdapterModelId, DATA_SET_CMND_MAX_SC));
+                        strTemp = Convert.ToString(BitConverter.ToUInt16(identifyBuf, DATA_SET_CMND_MAX_SC));
                         addSummaryRow(105, WORD105, strTemp);
                     }
                     else
@@ -1771,25 +1769,25 @@ namespace ObtaRa
 
                     // A non-zero word 76 is taken to mean the device reports SATA capabilities.
                     // All SATA groups below are skipped for a zero word.
-                    if ((data = BitConverter.ToUInt16(g_pAdapterModelId, SATA_CAPABILITIES)) != 0)
+                    if ((data = BitConverter.ToUInt16(identifyBuf, SATA_CAPABILITIES)) != 0)
                     {
                         addSummaryGroup(GROUP_SATA_SPECIFIC);
                         String t = "";
                         // Generation bits are tested from highest to lowest, so the fastest
                         // supported rate wins. If none of bits 1 to 3 is set, the row is added
                         // with an empty value.
-                        if ((BitConverter.ToUInt16(g_pAdapterModelId, SATA_CAPABILITIES) & (1 << GEN3_SUPPORTED_BIT)) != 0)
+                        if ((BitConverter.ToUInt16(identifyBuf, SATA_CAPABILITIES) & (1 << GEN3_SUPPORTED_BIT)) != 0)
                             t = "6.0Gbps";
-                        else if ((BitConverter.ToUInt16(g_pAdapterModelId, SATA_CAPABILITIES) & (1 << GEN2_SUPPORTED_BIT)) != 0)
+                        else if ((BitConverter.ToUInt16(identifyBuf, SATA_CAPABILITIES) & (1 << GEN2_SUPPORTED_BIT)) != 0)
                             t = "3.0Gbps";
-                        else if ((BitConverter.ToUInt16(g_pAdapterModelId, SATA_CAPABILITIES) & (1 << GEN1_SUPPORTED_BIT)) != 0)
+                        else if ((BitConverter.ToUInt16(identifyBuf, SATA_CAPABILITIES) & (1 << GEN1_SUPPORTED_BIT)) != 0)
                             t = "1.5Gbps";
                         addSummaryRow(76, -1, GEN3_SUPPORTED_BIT, GEN1_SUPPORTED_BIT, WORD76_1_3, t);
 
                         // The negotiated speed sits in bits 3:1 of word 77, so the word is shifted
                         // right by one before masking with 0x7. Values 1 and 2 map to 1.5 and 3.0
                         // Gb/s, and any other non-zero value shows as 6.0 Gb/s.
-                        data = (UInt16)(BitConverter.ToUInt16(g_pAdapterModelId, SATA_ADDITIONAL_CAPABILITIES) >> 1);
+                        data = (UInt16)(BitConverter.ToUInt16(identifyBuf, SATA_ADDITIONAL_CAPABILITIES) >> 1);
 
                         if ((data & SATA_NEGOTIATED_SPEED_MASK) != 0)
                         {
@@ -1802,28 +1800,28 @@ namespace ObtaRa
                             addSummaryRow(77, WORD77, t);
                         }
 
-                        if ((BitConverter.ToUInt16(g_pAdapterModelId, SATA_CAPABILITIES) & (1 << NCQ_SUPPORTED_BIT)) != 0)
+                        if ((BitConverter.ToUInt16(identifyBuf, SATA_CAPABILITIES) & (1 << NCQ_SUPPORTED_BIT)) != 0)
                         {
                             addSummaryRow(76, -1, NCQ_SUPPORTED_BIT, -1, WORD76_8, sv_supported[1]);
                             // Word 75 stores the queue depth minus one in bits 4:0. For example, a
                             // field value of 31 is displayed as 32.
-                            strTemp = Convert.ToString((BitConverter.ToUInt16(g_pAdapterModelId, QUEUE_DEPTH) & QUEUE_DEPTH_MASK) + 1);
+                            strTemp = Convert.ToString((BitConverter.ToUInt16(identifyBuf, QUEUE_DEPTH) & QUEUE_DEPTH_MASK) + 1);
                             addSummaryRow(75, -1, 4, 0, WORD75, strTemp);
-                            data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_CAPABILITIES) & (1 << UNLOAD_DURING_NCQ_SUPPORTED_BIT))
+                            data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SATA_CAPABILITIES) & (1 << UNLOAD_DURING_NCQ_SUPPORTED_BIT))
                                         >> UNLOAD_DURING_NCQ_SUPPORTED_BIT);
-                            strTemp = Convert.ToString(sv_supported[(int)data]);
+                            strTemp = sv_supported[data];
                             addSummaryRow(76, -1, UNLOAD_DURING_NCQ_SUPPORTED_BIT, -1, WORD76_11, strTemp);
-                            data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_CAPABILITIES) & (1 << NCQ_PRIORITY_INFO_SUPPORTED_BIT))
+                            data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SATA_CAPABILITIES) & (1 << NCQ_PRIORITY_INFO_SUPPORTED_BIT))
                                         >> NCQ_PRIORITY_INFO_SUPPORTED_BIT);
-                            strTemp = Convert.ToString(sv_supported[(int)data]);
+                            strTemp = sv_supported[data];
                             addSummaryRow(76, -1, NCQ_PRIORITY_INFO_SUPPORTED_BIT, -1, WORD76_12, strTemp);
-                            data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_CAPABILITIES) & (1 << NCQ_STREAMING_SUPPORTED_BIT))
+                            data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SATA_CAPABILITIES) & (1 << NCQ_STREAMING_SUPPORTED_BIT))
                                         >> NCQ_STREAMING_SUPPORTED_BIT);
-                            strTemp = Convert.ToString(sv_supported[(int)data]);
+                            strTemp = sv_supported[data];
                             addSummaryRow(76, -1, NCQ_STREAMING_SUPPORTED_BIT, -1, WORD76_4, strTemp);
-                            data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_CAPABILITIES) & (1 << NCQ_QUEUE_MNGT_CMND_SUPPORTED_BIT))
+                            data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SATA_CAPABILITIES) & (1 << NCQ_QUEUE_MNGT_CMND_SUPPORTED_BIT))
                                         >> NCQ_QUEUE_MNGT_CMND_SUPPORTED_BIT);
-                            strTemp = Convert.ToString(sv_supported[(int)data]);
+                            strTemp = sv_supported[data];
                             addSummaryRow(76, -1, NCQ_QUEUE_MNGT_CMND_SUPPORTED_BIT, -1, WORD76_5, strTemp);
                         }
                         else
@@ -1831,126 +1829,126 @@ namespace ObtaRa
                             addSummaryRow(76, -1, NCQ_SUPPORTED_BIT, -1, WORD76_8, sv_supported[0]);
                         }
 
-                        data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_CAPABILITIES) & (1 << HIPM_SUPPORTED_BIT)) >> HIPM_SUPPORTED_BIT);
-                        strTemp = Convert.ToString(sv_supported[(int)data]);
+                        data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SATA_CAPABILITIES) & (1 << HIPM_SUPPORTED_BIT)) >> HIPM_SUPPORTED_BIT);
+                        strTemp = sv_supported[data];
                         addSummaryRow(76, -1, HIPM_SUPPORTED_BIT, -1, WORD76_9, strTemp);
-                        data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_CAPABILITIES) & (1 << PHY_EVENT_COUNTERS_SUPPORTED_BIT))
+                        data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SATA_CAPABILITIES) & (1 << PHY_EVENT_COUNTERS_SUPPORTED_BIT))
                                     >> PHY_EVENT_COUNTERS_SUPPORTED_BIT);
-                        strTemp = Convert.ToString(sv_supported[(int)data]);
+                        strTemp = sv_supported[data];
                         addSummaryRow(76, -1, PHY_EVENT_COUNTERS_SUPPORTED_BIT, -1, WORD76_10, strTemp);
-                        data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_CAPABILITIES) & (1 << HOST_AUTO_PARTIAL_SLUMBER_SUPPORTED_BIT))
+                        data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SATA_CAPABILITIES) & (1 << HOST_AUTO_PARTIAL_SLUMBER_SUPPORTED_BIT))
                                     >> HOST_AUTO_PARTIAL_SLUMBER_SUPPORTED_BIT);
-                        strTemp = Convert.ToString(sv_supported[(int)data]);
+                        strTemp = sv_supported[data];
                         addSummaryRow(76, -1, HOST_AUTO_PARTIAL_SLUMBER_SUPPORTED_BIT, -1, WORD76_13, strTemp);
-                        data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_CAPABILITIES) & (1 << DEVICE_AUTO_PARTIAL_SLUMBER_SUPPORTED_BIT))
+                        data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SATA_CAPABILITIES) & (1 << DEVICE_AUTO_PARTIAL_SLUMBER_SUPPORTED_BIT))
                                     >> DEVICE_AUTO_PARTIAL_SLUMBER_SUPPORTED_BIT);
-                        strTemp = Convert.ToString(sv_supported[(int)data]);
+                        strTemp = sv_supported[data];
                         addSummaryRow(76, -1, DEVICE_AUTO_PARTIAL_SLUMBER_SUPPORTED_BIT, -1, WORD76_14, strTemp);
-                        data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_CAPABILITIES) & (1 << RDLOG_DMAEXT_EQUIV_RDLOG_EXT_SUPPORTED_BIT))
+                        data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SATA_CAPABILITIES) & (1 << RDLOG_DMAEXT_EQUIV_RDLOG_EXT_SUPPORTED_BIT))
                                     >> RDLOG_DMAEXT_EQUIV_RDLOG_EXT_SUPPORTED_BIT);
-                        strTemp = Convert.ToString(sv_supported[(int)data]);
+                        strTemp = sv_supported[data];
                         addSummaryRow(76, -1, RDLOG_DMAEXT_EQUIV_RDLOG_EXT_SUPPORTED_BIT, -1, WORD76_15, strTemp);
 
                         addSummaryGroup(GROUP_SATA_FEATURES);
                         // The non-zero buffer offset, DMA setup auto-activation and in-order
                         // delivery rows appear only for NCQ-capable devices. The DIPM, SSP and
                         // PHYSLP rows always appear.
-                        if ((BitConverter.ToUInt16(g_pAdapterModelId, SATA_CAPABILITIES) & (1 << NCQ_SUPPORTED_BIT)) != 0)
+                        if ((BitConverter.ToUInt16(identifyBuf, SATA_CAPABILITIES) & (1 << NCQ_SUPPORTED_BIT)) != 0)
                         {
-                            data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_FEATURES_SUPPORTED) & (1 << NON_0_BUFFER_OFFSETS_SUPPORTED_BIT))
+                            data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SATA_FEATURES_SUPPORTED) & (1 << NON_0_BUFFER_OFFSETS_SUPPORTED_BIT))
                                         >> NON_0_BUFFER_OFFSETS_SUPPORTED_BIT);
-                            strTemp = Convert.ToString(sv_supported[(int)data]);
+                            strTemp = sv_supported[data];
                             addSummaryRow(78, -1, NON_0_BUFFER_OFFSETS_SUPPORTED_BIT, -1, WORD78_1, strTemp);
-                            data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_FEATURES_SUPPORTED) & (1 << DMA_SETUP_AUTO_SUPPORTED_BIT))
+                            data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SATA_FEATURES_SUPPORTED) & (1 << DMA_SETUP_AUTO_SUPPORTED_BIT))
                                         >> DMA_SETUP_AUTO_SUPPORTED_BIT);
-                            strTemp = Convert.ToString(sv_supported[(int)data]);
+                            strTemp = sv_supported[data];
                             addSummaryRow(78, -1, DMA_SETUP_AUTO_SUPPORTED_BIT, -1, WORD78_2, strTemp);
-                            data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_FEATURES_SUPPORTED) & (1 << IN_ORDER_DATA_SUPPORTED_BIT))
+                            data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SATA_FEATURES_SUPPORTED) & (1 << IN_ORDER_DATA_SUPPORTED_BIT))
                                         >> IN_ORDER_DATA_SUPPORTED_BIT);
-                            strTemp = Convert.ToString(sv_supported[(int)data]);
+                            strTemp = sv_supported[data];
                             addSummaryRow(78, -1, IN_ORDER_DATA_SUPPORTED_BIT, -1, WORD78_4, strTemp);
                         }
-                        data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_FEATURES_SUPPORTED) & (1 << DIPM_SUPPORTED_BIT)) >> DIPM_SUPPORTED_BIT);
-                        strTemp = Convert.ToString(sv_supported[(int)data]);
+                        data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SATA_FEATURES_SUPPORTED) & (1 << DIPM_SUPPORTED_BIT)) >> DIPM_SUPPORTED_BIT);
+                        strTemp = sv_supported[data];
                         addSummaryRow(78, -1, DIPM_SUPPORTED_BIT, -1, WORD78_3, strTemp);
-                        data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_FEATURES_SUPPORTED) & (1 << SSP_SUPPORTED_BIT)) >> SSP_SUPPORTED_BIT);
-                        strTemp = Convert.ToString(sv_supported[(int)data]);
+                        data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SATA_FEATURES_SUPPORTED) & (1 << SSP_SUPPORTED_BIT)) >> SSP_SUPPORTED_BIT);
+                        strTemp = sv_supported[data];
                         addSummaryRow(78, -1, SSP_SUPPORTED_BIT, -1, WORD78_6, strTemp);
-                        data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_FEATURES_SUPPORTED) & (1 << PHYSLP_SUPPORTED_BIT))
+                        data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SATA_FEATURES_SUPPORTED) & (1 << PHYSLP_SUPPORTED_BIT))
                                     >> PHYSLP_SUPPORTED_BIT);
-                        strTemp = Convert.ToString(sv_supported[(int)data]);
+                        strTemp = sv_supported[data];
                         addSummaryRow(78, -1, PHYSLP_SUPPORTED_BIT, -1, WORD78_8, strTemp);
 
                         addSummaryGroup(GROUP_SATA_FEATURESENABLED);
-                        if ((BitConverter.ToUInt16(g_pAdapterModelId, SATA_CAPABILITIES) & (1 << NCQ_SUPPORTED_BIT)) != 0)
+                        if ((BitConverter.ToUInt16(identifyBuf, SATA_CAPABILITIES) & (1 << NCQ_SUPPORTED_BIT)) != 0)
                         {
-                            data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_FEATURES_ENABLED) & (1 << NON_0_BUFFER_OFFSETS_ENABLED_BIT)) 
+                            data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SATA_FEATURES_ENABLED) & (1 << NON_0_BUFFER_OFFSETS_ENABLED_BIT)) 
                                         >> NON_0_BUFFER_OFFSETS_ENABLED_BIT);
-                            strTemp = Convert.ToString(sv_enabled[(int)data]);
+                            strTemp = sv_enabled[data];
                             addSummaryRow(79, -1, NON_0_BUFFER_OFFSETS_ENABLED_BIT, -1, WORD78_1, strTemp);
-                            data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_FEATURES_ENABLED) & (1 << DMA_SETUP_AUTO_ENABLED_BIT))
+                            data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SATA_FEATURES_ENABLED) & (1 << DMA_SETUP_AUTO_ENABLED_BIT))
                                         >> DMA_SETUP_AUTO_ENABLED_BIT);
-                            strTemp = Convert.ToString(sv_enabled[(int)data]);
+                            strTemp = sv_enabled[data];
                             addSummaryRow(79, -1, DMA_SETUP_AUTO_ENABLED_BIT, -1, WORD78_2, strTemp);
-                            data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_FEATURES_ENABLED) & (1 << IN_ORDER_DATA_ENABLED_BIT))
+                            data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SATA_FEATURES_ENABLED) & (1 << IN_ORDER_DATA_ENABLED_BIT))
                                         >> IN_ORDER_DATA_ENABLED_BIT);
-                            strTemp = Convert.ToString(sv_enabled[(int)data]);
+                            strTemp = sv_enabled[data];
                             addSummaryRow(79, -1, IN_ORDER_DATA_ENABLED_BIT, -1, WORD78_4, strTemp);
                         }
-                        data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_FEATURES_ENABLED) & (1 << DIPM_ENABLED_BIT)) 
+                        data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SATA_FEATURES_ENABLED) & (1 << DIPM_ENABLED_BIT)) 
                                     >> DIPM_ENABLED_BIT);
-                        strTemp = Convert.ToString(sv_enabled[(int)data]);
+                        strTemp = sv_enabled[data];
                         addSummaryRow(79, -1, DIPM_ENABLED_BIT, -1, WORD78_3, strTemp);
-                        data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_FEATURES_ENABLED) & (1 << SSP_ENABLED_BIT)) 
+                        data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SATA_FEATURES_ENABLED) & (1 << SSP_ENABLED_BIT)) 
                                     >> SSP_ENABLED_BIT);
-                        strTemp = Convert.ToString(sv_enabled[(int)data]);
+                        strTemp = sv_enabled[data];
                         addSummaryRow(79, -1, SSP_ENABLED_BIT, -1, WORD78_6, strTemp);
-                        data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_FEATURES_ENABLED) & (1 << DEVICE_AUTO_PARTIAL_SLUMBER_ENABLED_BIT))
+                        data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SATA_FEATURES_ENABLED) & (1 << DEVICE_AUTO_PARTIAL_SLUMBER_ENABLED_BIT))
                                     >> DEVICE_AUTO_PARTIAL_SLUMBER_ENABLED_BIT);
-                        strTemp = Convert.ToString(sv_enabled[(int)data]);
+                        strTemp = sv_enabled[data];
                         addSummaryRow(79, -1, DEVICE_AUTO_PARTIAL_SLUMBER_ENABLED_BIT, -1, WORD79_7, strTemp);
-                        data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SATA_FEATURES_ENABLED) & (1 << PHYSLP_ENABLED_BIT)) >> PHYSLP_ENABLED_BIT);
-                        strTemp = Convert.ToString(sv_enabled[(int)data]);
+                        data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SATA_FEATURES_ENABLED) & (1 << PHYSLP_ENABLED_BIT)) >> PHYSLP_ENABLED_BIT);
+                        strTemp = sv_enabled[data];
                         addSummaryRow(79, -1, PHYSLP_ENABLED_BIT, -1, WORD78_8, strTemp);
                     }
                 }
 
                 // The APM level is the high byte of word 91.
-                strTemp = Convert.ToString(BitConverter.ToUInt16(g_pAdapterModelId, CURRENT_APM_LEVEL_VALUE) >> 8);
+                strTemp = Convert.ToString(BitConverter.ToUInt16(identifyBuf, CURRENT_APM_LEVEL_VALUE) >> 8);
                 
                 addSummaryRow(91, -1, 15, 8, WORD91_15_8, strTemp);
 
                 // The master password revision code is printed as upper-case hex with an "h"
                 // suffix. For example, 65534 prints as "FFFEh".
-                strTemp = String.Format("{0:X}h", BitConverter.ToUInt16(g_pAdapterModelId, MASTER_PASSWORD_REVISION_CODE));
+                strTemp = String.Format("{0:X}h", BitConverter.ToUInt16(identifyBuf, MASTER_PASSWORD_REVISION_CODE));
                 addSummaryRow(92, WORD92, strTemp);
 
                 // Word 128 bit 0 gates all security rows. An unsupported device gets one "Not
                 // Supported" row and no erase times.
-                if ((BitConverter.ToUInt16(g_pAdapterModelId, SECURITY_STATUS) & (1 << SECURITY_SUPPORTED_BIT)) != 0)
+                if ((BitConverter.ToUInt16(identifyBuf, SECURITY_STATUS) & (1 << SECURITY_SUPPORTED_BIT)) != 0)
                 {
                     addSummaryRow(128, -1, SECURITY_SUPPORTED_BIT, -1, WORD128_0, sv_supported[1]);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SECURITY_STATUS) & (1 << SECURITY_ENABLED_BIT)) >> SECURITY_ENABLED_BIT);
-                    strTemp = Convert.ToString(sv_boolean[(int)data]);
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SECURITY_STATUS) & (1 << SECURITY_ENABLED_BIT)) >> SECURITY_ENABLED_BIT);
+                    strTemp = sv_boolean[data];
                     addSummaryRow(128, -1, SECURITY_ENABLED_BIT, -1, WORD128_1, strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SECURITY_STATUS) & (1 << SECURITY_LOCKED_BIT)) >> SECURITY_LOCKED_BIT);
-                    strTemp = Convert.ToString(sv_boolean[(int)data]);
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SECURITY_STATUS) & (1 << SECURITY_LOCKED_BIT)) >> SECURITY_LOCKED_BIT);
+                    strTemp = sv_boolean[data];
                     addSummaryRow(128, -1, SECURITY_LOCKED_BIT, -1, WORD128_2, strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SECURITY_STATUS) & (1 << SECURITY_FROZEN_BIT)) >> SECURITY_FROZEN_BIT);
-                    strTemp = Convert.ToString(sv_boolean[(int)data]);
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SECURITY_STATUS) & (1 << SECURITY_FROZEN_BIT)) >> SECURITY_FROZEN_BIT);
+                    strTemp = sv_boolean[data];
                     addSummaryRow(128, -1, SECURITY_FROZEN_BIT, -1, WORD128_3, strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SECURITY_STATUS) & (1 << SECURITY_COUNT_EXPIRED_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SECURITY_STATUS) & (1 << SECURITY_COUNT_EXPIRED_BIT))
                                 >> SECURITY_COUNT_EXPIRED_BIT);
-                    strTemp = Convert.ToString(sv_boolean[(int)data]);
+                    strTemp = sv_boolean[data];
                     addSummaryRow(128, -1, SECURITY_COUNT_EXPIRED_BIT, -1, WORD128_4, strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SECURITY_STATUS) & (1 << ENHANCED_SECURITY_ERASE_SUPPORTED_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SECURITY_STATUS) & (1 << ENHANCED_SECURITY_ERASE_SUPPORTED_BIT))
                                 >> ENHANCED_SECURITY_ERASE_SUPPORTED_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(128, -1, ENHANCED_SECURITY_ERASE_SUPPORTED_BIT, -1, WORD128_5, strTemp);
 
                     // Word 128 bit 8 selects the security level. Set means Maximum and clear means
                     // High.
-                    if ((BitConverter.ToUInt16(g_pAdapterModelId, SECURITY_STATUS) & (1 << MASTER_PASSWORD_CAPABILITY_BIT)) != 0)
+                    if ((BitConverter.ToUInt16(identifyBuf, SECURITY_STATUS) & (1 << MASTER_PASSWORD_CAPABILITY_BIT)) != 0)
                     {
                         strTemp = VALUE_MAXIMUM;
                     }
@@ -1960,7 +1958,7 @@ namespace ObtaRa
                     }
                     addSummaryRow(128, -1, MASTER_PASSWORD_CAPABILITY_BIT, -1, WORD128_8, strTemp);
 
-                    data = BitConverter.ToUInt16(g_pAdapterModelId, SECURITY_ERASE_TIME_TO_UA);
+                    data = BitConverter.ToUInt16(identifyBuf, SECURITY_ERASE_TIME_TO_UA);
                     if (data == 0)
                     {
                         strTemp = VALUE_NOTDEFINED;
@@ -1978,7 +1976,7 @@ namespace ObtaRa
                         strTemp = String.Format("{0} minutes", data);
                     }
                     addSummaryRow(89, WORD89, strTemp);
-                    data = BitConverter.ToUInt16(g_pAdapterModelId, ENHANCED_SECURITY_ERASE_TIME);
+                    data = BitConverter.ToUInt16(identifyBuf, ENHANCED_SECURITY_ERASE_TIME);
                     if (data == 0)
                     {
                         strTemp = VALUE_NOTDEFINED;
@@ -2001,23 +1999,23 @@ namespace ObtaRa
 
                 // Bit 8 of word 59 also gates the sanitize rows. Bits 12 to 15 are read only when
                 // bit 8 is set.
-                if ((BitConverter.ToUInt16(g_pAdapterModelId, CURRENT_MULTIPLE_VALUES) & (1 << MULTIPLE_SETTING_VALID_BIT)) != 0)
+                if ((BitConverter.ToUInt16(identifyBuf, CURRENT_MULTIPLE_VALUES) & (1 << MULTIPLE_SETTING_VALID_BIT)) != 0)
                 {
                     addSummaryRow(59, -1, MULTIPLE_SETTING_VALID_BIT, -1, WORD59_8, VALUE_VALID);
-                    if ((BitConverter.ToUInt16(g_pAdapterModelId, CURRENT_MULTIPLE_VALUES) & (1 << SANITIZE_FEATURE_SET_SUPPORTED_BIT)) != 0)
+                    if ((BitConverter.ToUInt16(identifyBuf, CURRENT_MULTIPLE_VALUES) & (1 << SANITIZE_FEATURE_SET_SUPPORTED_BIT)) != 0)
                     {
                         addSummaryRow(59, -1, SANITIZE_FEATURE_SET_SUPPORTED_BIT, -1, WORD59_12, sv_supported[1]);
-                        data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, CURRENT_MULTIPLE_VALUES) & (1 << CRYPTO_SCRAMBLE_EXT_SUPPORTED_BIT))
+                        data = (UInt16)((BitConverter.ToUInt16(identifyBuf, CURRENT_MULTIPLE_VALUES) & (1 << CRYPTO_SCRAMBLE_EXT_SUPPORTED_BIT))
                                     >> CRYPTO_SCRAMBLE_EXT_SUPPORTED_BIT);
-                        strTemp = Convert.ToString(sv_boolean[(int)data]);
+                        strTemp = sv_boolean[data];
                         addSummaryRow(59, -1, CRYPTO_SCRAMBLE_EXT_SUPPORTED_BIT, -1, WORD59_13, strTemp);
-                        data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, CURRENT_MULTIPLE_VALUES) & (1 << OVERWRITE_EXT_SUPPORTED_BIT))
+                        data = (UInt16)((BitConverter.ToUInt16(identifyBuf, CURRENT_MULTIPLE_VALUES) & (1 << OVERWRITE_EXT_SUPPORTED_BIT))
                                     >> OVERWRITE_EXT_SUPPORTED_BIT);
-                        strTemp = Convert.ToString(sv_boolean[(int)data]);
+                        strTemp = sv_boolean[data];
                         addSummaryRow(59, -1, OVERWRITE_EXT_SUPPORTED_BIT, -1, WORD59_14, strTemp);
-                        data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, CURRENT_MULTIPLE_VALUES) & (1 << BLOCK_ERASE_EXT_SUPPORTED_BIT))
+                        data = (UInt16)((BitConverter.ToUInt16(identifyBuf, CURRENT_MULTIPLE_VALUES) & (1 << BLOCK_ERASE_EXT_SUPPORTED_BIT))
                                     >> BLOCK_ERASE_EXT_SUPPORTED_BIT);
-                        strTemp = Convert.ToString(sv_boolean[(int)data]);
+                        strTemp = sv_boolean[data];
                         addSummaryRow(59, -1, BLOCK_ERASE_EXT_SUPPORTED_BIT, -1, WORD59_15, strTemp);
                     }
                     else
@@ -2032,20 +2030,20 @@ namespace ObtaRa
 
                 // Word 160 bit 15 marks the CFA power word as valid. Only then are the power-mode
                 // and current rows read.
-                if ((BitConverter.ToUInt16(g_pAdapterModelId, CFA_POWER_MODE) & (1 << CFA_POWER_MODE_SUPPORTED_BIT)) != 0)
+                if ((BitConverter.ToUInt16(identifyBuf, CFA_POWER_MODE) & (1 << CFA_POWER_MODE_SUPPORTED_BIT)) != 0)
                 {
                     addSummaryRow(160, -1, CFA_POWER_MODE_SUPPORTED_BIT, -1, WORD160_15, VALUE_VALID);
-                    if ((BitConverter.ToUInt16(g_pAdapterModelId, CFA_POWER_MODE) & (1 << CFA_POWER_MODE_1_CMNDS_BIT)) != 0)
+                    if ((BitConverter.ToUInt16(identifyBuf, CFA_POWER_MODE) & (1 << CFA_POWER_MODE_1_CMNDS_BIT)) != 0)
                     {
                         addSummaryRow(160, -1, CFA_POWER_MODE_1_CMNDS_BIT, -1, WORD160_13, sv_supported[1]);
                         // Bits 11:0 of word 160 are the maximum current in milliamps. For example,
                         // 0x0064 displays as "100mA".
-                        data = (UInt16)(BitConverter.ToUInt16(g_pAdapterModelId, CFA_POWER_MODE) & MAX_CURRENT_MASK);
+                        data = (UInt16)(BitConverter.ToUInt16(identifyBuf, CFA_POWER_MODE) & MAX_CURRENT_MASK);
                         strTemp = String.Format("{0}mA", data);
                         addSummaryRow(160, -1, 11, 0, WORD160_11, strTemp);
                         // Word 160 bit 12 set means power mode 1 is disabled, so a clear bit is
                         // shown as "Enabled".
-                        if ((BitConverter.ToUInt16(g_pAdapterModelId, CFA_POWER_MODE) & (1 << CFA_POWER_MODE_1_DISABLED_BIT)) == 0)
+                        if ((BitConverter.ToUInt16(identifyBuf, CFA_POWER_MODE) & (1 << CFA_POWER_MODE_1_DISABLED_BIT)) == 0)
                         {
                             addSummaryRow(160, -1, CFA_POWER_MODE_1_DISABLED_BIT, -1, WORD160_13, sv_enabled[1]);
                         }
@@ -2066,12 +2064,12 @@ namespace ObtaRa
 
                 // Word 106 is used only when bit 14 marks it valid. Otherwise neither the
                 // sector-ratio rows nor the word 209 offset row are added.
-                if ((BitConverter.ToUInt16(g_pAdapterModelId, SECTOR_SIZE_INFO) & (1 << PHYSICAL_SECTOR_WORD_VALID)) != 0)
+                if ((BitConverter.ToUInt16(identifyBuf, SECTOR_SIZE_INFO) & (1 << PHYSICAL_SECTOR_WORD_VALID)) != 0)
                 {
-                    if ((BitConverter.ToUInt16(g_pAdapterModelId, SECTOR_SIZE_INFO) & (1 << MULTIPLE_LOG_PER_PHY_SECTORS)) != 0)
+                    if ((BitConverter.ToUInt16(identifyBuf, SECTOR_SIZE_INFO) & (1 << MULTIPLE_LOG_PER_PHY_SECTORS)) != 0)
                     {
                         addSummaryRow(106, -1, MULTIPLE_LOG_PER_PHY_SECTORS, -1, WORD106_13, sv_supported[1]);
-                        data = (UInt16)(BitConverter.ToUInt16(g_pAdapterModelId, SECTOR_SIZE_INFO) & SECTORS_PER_PHYSICAL_SECTOR_MASK);
+                        data = (UInt16)(BitConverter.ToUInt16(identifyBuf, SECTOR_SIZE_INFO) & SECTORS_PER_PHYSICAL_SECTOR_MASK);
                         // Bits 3:0 of word 106 are a power of two. For example, 3 means 2^3 = 8
                         // logical sectors per physical sector.
                         data = (UInt16)(1 << data);
@@ -2079,7 +2077,7 @@ namespace ObtaRa
                         addSummaryRow(106, -1, 3, 0, WORD106_3_0, strTemp);
                         // Bits 13:0 of word 209 give the logical sector offset. It is shown only
                         // when several logical sectors share a physical one.
-                        data = (UInt16)(BitConverter.ToUInt16(g_pAdapterModelId, LOGICAL_SECTOR_ALIGNMENT) & LOGICAL_SECTOR_OFFSET_MASK);
+                        data = (UInt16)(BitConverter.ToUInt16(identifyBuf, LOGICAL_SECTOR_ALIGNMENT) & LOGICAL_SECTOR_OFFSET_MASK);
                         strTemp = Convert.ToString(data);
                         addSummaryRow(209, -1, 13, 0, WORD209, strTemp);
                     }
@@ -2091,103 +2089,103 @@ namespace ObtaRa
 
                 // Bit 14 of word 119 marks the extended-command word as valid. The same bit is
                 // tested in word 120 for the enabled group.
-                if ((BitConverter.ToUInt16(g_pAdapterModelId, EXT_COMMAND_SET_SUPPORTED) & (1 << EXT_COMMAND_SET_BIT_14)) != 0)
+                if ((BitConverter.ToUInt16(identifyBuf, EXT_COMMAND_SET_SUPPORTED) & (1 << EXT_COMMAND_SET_BIT_14)) != 0)
                 {
                     addSummaryGroup(GROUP_EXTENEDCOMMANDS);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, EXT_COMMAND_SET_SUPPORTED) & (1 << WR_RD_VFY_FEATURE_SET_SUPPORTED_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, EXT_COMMAND_SET_SUPPORTED) & (1 << WR_RD_VFY_FEATURE_SET_SUPPORTED_BIT))
                                 >> WR_RD_VFY_FEATURE_SET_SUPPORTED_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(119, -1, WR_RD_VFY_FEATURE_SET_SUPPORTED_BIT, -1, WORD119_1, strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, EXT_COMMAND_SET_SUPPORTED) & (1 << WRITE_UNCORR_EXT_SUPPORTED_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, EXT_COMMAND_SET_SUPPORTED) & (1 << WRITE_UNCORR_EXT_SUPPORTED_BIT))
                                 >> WRITE_UNCORR_EXT_SUPPORTED_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(119, -1, WRITE_UNCORR_EXT_SUPPORTED_BIT, -1, WORD119_2, strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, EXT_COMMAND_SET_SUPPORTED) & (1 << LOG_DMA_EXT_CMNDS_SUPPORTED_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, EXT_COMMAND_SET_SUPPORTED) & (1 << LOG_DMA_EXT_CMNDS_SUPPORTED_BIT))
                                 >> LOG_DMA_EXT_CMNDS_SUPPORTED_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(119, -1, LOG_DMA_EXT_CMNDS_SUPPORTED_BIT, -1, WORD119_3, strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, EXT_COMMAND_SET_SUPPORTED) & (1 << DL_MICROCODE_MODE_3_SUPPORTED_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, EXT_COMMAND_SET_SUPPORTED) & (1 << DL_MICROCODE_MODE_3_SUPPORTED_BIT))
                                 >> DL_MICROCODE_MODE_3_SUPPORTED_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(119, -1, DL_MICROCODE_MODE_3_SUPPORTED_BIT, -1, WORD119_4, strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, EXT_COMMAND_SET_SUPPORTED) & (1 << FFC_FEATURE_SET_SUPPORTED_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, EXT_COMMAND_SET_SUPPORTED) & (1 << FFC_FEATURE_SET_SUPPORTED_BIT))
                                 >> FFC_FEATURE_SET_SUPPORTED_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(119, -1, FFC_FEATURE_SET_SUPPORTED_BIT, -1, WORD119_5, strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, EXT_COMMAND_SET_SUPPORTED) & (1 << EXT_STATUS_REPORTING_SUPPORTED_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, EXT_COMMAND_SET_SUPPORTED) & (1 << EXT_STATUS_REPORTING_SUPPORTED_BIT))
                                 >> EXT_STATUS_REPORTING_SUPPORTED_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(119, -1, EXT_STATUS_REPORTING_SUPPORTED_BIT, -1, WORD119_6, strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, EXT_COMMAND_SET_SUPPORTED) & (1 << EXT_POWER_CONDITIONS_SUPPORTED_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, EXT_COMMAND_SET_SUPPORTED) & (1 << EXT_POWER_CONDITIONS_SUPPORTED_BIT))
                                 >> EXT_POWER_CONDITIONS_SUPPORTED_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
+                    strTemp = sv_supported[data];
                     addSummaryRow(119, -1, EXT_POWER_CONDITIONS_SUPPORTED_BIT, -1, WORD119_7, strTemp);
                 }
 
-                if ((BitConverter.ToUInt16(g_pAdapterModelId, EXT_COMMAND_SET_ENABLED) & (1 << EXT_COMMAND_SET_BIT_14)) != 0)
+                if ((BitConverter.ToUInt16(identifyBuf, EXT_COMMAND_SET_ENABLED) & (1 << EXT_COMMAND_SET_BIT_14)) != 0)
                 {
                     addSummaryGroup(GROUP_EXTENEDENABLE);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, EXT_COMMAND_SET_ENABLED) & (1 << WR_RD_VFY_FEATURE_SET_ENABLED_BIT))
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, EXT_COMMAND_SET_ENABLED) & (1 << WR_RD_VFY_FEATURE_SET_ENABLED_BIT))
                                 >> WR_RD_VFY_FEATURE_SET_ENABLED_BIT);
-                    strTemp = Convert.ToString(sv_enabled[(int)data]);
-                    addSummaryRow(MAXIMUM_USER_LBA_28BIT_MODE, -1, WR_RD_VFY_FEATURE_SET_ENABLED_BIT, -1, WORD119_1, strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, EXT_COMMAND_SET_ENABLED) & (1 << WRITE_UNCORR_EXT_SUPPORTED2_BIT))
+                    strTemp = sv_enabled[data];
+                    addSummaryRow(120, -1, WR_RD_VFY_FEATURE_SET_ENABLED_BIT, -1, WORD119_1, strTemp);
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, EXT_COMMAND_SET_ENABLED) & (1 << WRITE_UNCORR_EXT_SUPPORTED2_BIT))
                                 >> WRITE_UNCORR_EXT_SUPPORTED2_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
-                    addSummaryRow(MAXIMUM_USER_LBA_28BIT_MODE, -1, WRITE_UNCORR_EXT_SUPPORTED2_BIT, -1, WORD119_2, strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, EXT_COMMAND_SET_ENABLED) & (1 << LOG_DMA_EXT_CMNDS_SUPPORTED2_BIT)) 
+                    strTemp = sv_supported[data];
+                    addSummaryRow(120, -1, WRITE_UNCORR_EXT_SUPPORTED2_BIT, -1, WORD119_2, strTemp);
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, EXT_COMMAND_SET_ENABLED) & (1 << LOG_DMA_EXT_CMNDS_SUPPORTED2_BIT)) 
                                 >> LOG_DMA_EXT_CMNDS_SUPPORTED2_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
-                    addSummaryRow(MAXIMUM_USER_LBA_28BIT_MODE, -1, LOG_DMA_EXT_CMNDS_SUPPORTED2_BIT, -1, WORD119_3, strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, EXT_COMMAND_SET_ENABLED) & (1 << DL_MICROCODE_MODE_3_SUPPORTED2_BIT))
+                    strTemp = sv_supported[data];
+                    addSummaryRow(120, -1, LOG_DMA_EXT_CMNDS_SUPPORTED2_BIT, -1, WORD119_3, strTemp);
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, EXT_COMMAND_SET_ENABLED) & (1 << DL_MICROCODE_MODE_3_SUPPORTED2_BIT))
                                 >> DL_MICROCODE_MODE_3_SUPPORTED2_BIT);
-                    strTemp = Convert.ToString(sv_supported[(int)data]);
-                    addSummaryRow(MAXIMUM_USER_LBA_28BIT_MODE, -1, DL_MICROCODE_MODE_3_SUPPORTED2_BIT, -1, WORD119_4, strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, EXT_COMMAND_SET_ENABLED) & (1 << FFC_FEATURE_SET_ENABLED_BIT))
+                    strTemp = sv_supported[data];
+                    addSummaryRow(120, -1, DL_MICROCODE_MODE_3_SUPPORTED2_BIT, -1, WORD119_4, strTemp);
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, EXT_COMMAND_SET_ENABLED) & (1 << FFC_FEATURE_SET_ENABLED_BIT))
                                 >> FFC_FEATURE_SET_ENABLED_BIT);
-                    strTemp = Convert.ToString(sv_enabled[(int)data]);
-                    addSummaryRow(MAXIMUM_USER_LBA_28BIT_MODE, -1, FFC_FEATURE_SET_ENABLED_BIT, -1, WORD119_5, strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, EXT_COMMAND_SET_ENABLED) & (1 << EXT_STATUS_REPORTING_ENABLED_BIT)) 
+                    strTemp = sv_enabled[data];
+                    addSummaryRow(120, -1, FFC_FEATURE_SET_ENABLED_BIT, -1, WORD119_5, strTemp);
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, EXT_COMMAND_SET_ENABLED) & (1 << EXT_STATUS_REPORTING_ENABLED_BIT)) 
                                 >> EXT_STATUS_REPORTING_ENABLED_BIT);
-                    strTemp = Convert.ToString(sv_enabled[(int)data]);
-                    addSummaryRow(MAXIMUM_USER_LBA_28BIT_MODE, -1, EXT_STATUS_REPORTING_ENABLED_BIT, -1, WORD119_6, strTemp);
-                    data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, EXT_COMMAND_SET_ENABLED) & (1 << EXT_POWER_CONDITIONS_ENABLED_BIT))
+                    strTemp = sv_enabled[data];
+                    addSummaryRow(120, -1, EXT_STATUS_REPORTING_ENABLED_BIT, -1, WORD119_6, strTemp);
+                    data = (UInt16)((BitConverter.ToUInt16(identifyBuf, EXT_COMMAND_SET_ENABLED) & (1 << EXT_POWER_CONDITIONS_ENABLED_BIT))
                                 >> EXT_POWER_CONDITIONS_ENABLED_BIT);
-                    strTemp = Convert.ToString(sv_enabled[(int)data]);
-                    addSummaryRow(MAXIMUM_USER_LBA_28BIT_MODE, -1, EXT_POWER_CONDITIONS_ENABLED_BIT, -1, WORD119_7, strTemp);
+                    strTemp = sv_enabled[data];
+                    addSummaryRow(120, -1, EXT_POWER_CONDITIONS_ENABLED_BIT, -1, WORD119_7, strTemp);
                 }
 
                 addSummaryGroup(WORD206);
-                data = (UInt16)(BitConverter.ToUInt16(g_pAdapterModelId, SCT_COMMAND_TRANSPORT) & (1 << SCT_CMND_TRANSPORT_SUPPORTED_BIT));
-                strTemp = Convert.ToString(sv_enabled[(int)data]);
+                data = (UInt16)(BitConverter.ToUInt16(identifyBuf, SCT_COMMAND_TRANSPORT) & (1 << SCT_CMND_TRANSPORT_SUPPORTED_BIT));
+                strTemp = sv_enabled[data];
                 addSummaryRow(206, -1, SCT_CMND_TRANSPORT_SUPPORTED_BIT, -1, WORD206_0, strTemp);
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SCT_COMMAND_TRANSPORT) & (1 << SCT_WR_SAME_CMND_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SCT_COMMAND_TRANSPORT) & (1 << SCT_WR_SAME_CMND_SUPPORTED_BIT))
                             >> SCT_WR_SAME_CMND_SUPPORTED_BIT);
-                strTemp = Convert.ToString(sv_enabled[(int)data]);
+                strTemp = sv_enabled[data];
                 addSummaryRow(206, -1, SCT_WR_SAME_CMND_SUPPORTED_BIT, -1, WORD206_2, strTemp);
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SCT_COMMAND_TRANSPORT) & (1 << SCT_ERR_RECOVERY_CMND_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SCT_COMMAND_TRANSPORT) & (1 << SCT_ERR_RECOVERY_CMND_SUPPORTED_BIT))
                             >> SCT_ERR_RECOVERY_CMND_SUPPORTED_BIT);
-                strTemp = Convert.ToString(sv_enabled[(int)data]);
+                strTemp = sv_enabled[data];
                 addSummaryRow(206, -1, SCT_ERR_RECOVERY_CMND_SUPPORTED_BIT, -1, WORD206_3, strTemp);
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SCT_COMMAND_TRANSPORT) & (1 << SCT_FEATURE_CMND_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SCT_COMMAND_TRANSPORT) & (1 << SCT_FEATURE_CMND_SUPPORTED_BIT))
                             >> SCT_FEATURE_CMND_SUPPORTED_BIT);
-                strTemp = Convert.ToString(sv_enabled[(int)data]);
+                strTemp = sv_enabled[data];
                 addSummaryRow(206, -1, SCT_FEATURE_CMND_SUPPORTED_BIT, -1, WORD206_4, strTemp);
-                data = (UInt16)((BitConverter.ToUInt16(g_pAdapterModelId, SCT_COMMAND_TRANSPORT) & (1 << SCT_DATA_TBLS_CMND_SUPPORTED_BIT))
+                data = (UInt16)((BitConverter.ToUInt16(identifyBuf, SCT_COMMAND_TRANSPORT) & (1 << SCT_DATA_TBLS_CMND_SUPPORTED_BIT))
                             >> SCT_DATA_TBLS_CMND_SUPPORTED_BIT);
-                strTemp = Convert.ToString(sv_enabled[(int)data]);
+                strTemp = sv_enabled[data];
                 addSummaryRow(206, -1, SCT_DATA_TBLS_CMND_SUPPORTED_BIT, -1, WORD206_5, strTemp);
                 // The download-microcode block-count group appears only when word 119 bit 4 is
                 // set.
-                if ((BitConverter.ToUInt16(g_pAdapterModelId, EXT_COMMAND_SET_SUPPORTED) & (1 << DL_MICROCODE_MODE_3_SUPPORTED_BIT)) >> DL_MICROCODE_MODE_3_SUPPORTED_BIT != 0)
+                if ((BitConverter.ToUInt16(identifyBuf, EXT_COMMAND_SET_SUPPORTED) & (1 << DL_MICROCODE_MODE_3_SUPPORTED_BIT)) >> DL_MICROCODE_MODE_3_SUPPORTED_BIT != 0)
                 {
                     addSummaryGroup(WORD119_4);
                     // Words 234 and 235 are read from byte offsets 468 and 470 and shown both in
                     // decimal and in hex.
-                    data = BitConverter.ToUInt16(g_pAdapterModelId, MINIMUN_NUMBER_OF_BLOCK);
+                    data = BitConverter.ToUInt16(identifyBuf, MINIMUN_NUMBER_OF_BLOCK);
                     strTemp = String.Format("{0} (0x{1:x})", data, data);
-                    addSummaryRow(LOGICAL_SECTOR_SIZE, WORD234, strTemp);
-                    data = BitConverter.ToUInt16(g_pAdapterModelId, MAXIMUN_NUMBER_OF_BLOCK);
+                    addSummaryRow(234, WORD234, strTemp);
+                    data = BitConverter.ToUInt16(identifyBuf, MAXIMUN_NUMBER_OF_BLOCK);
                     strTemp = String.Format("{0} (0x{1:x})", data, data);
                     addSummaryRow(235, WORD235, strTemp);
                 }
@@ -2213,10 +2211,10 @@ namespace ObtaRa
                 String query = m_query + index.ToString();
                 using (ManagementObjectSearcher searcher =  new ManagementObjectSearcher(query))
                 using (ManagementObjectCollection partitions = searcher.Get())
-                foreach (ManagementObject share in partitions)
+                foreach (ManagementObject partition in partitions)
                 {
                     numofpartitions++;
-                    startingOffset = (UInt64)share["StartingOffset"];
+                    startingOffset = (UInt64)partition["StartingOffset"];
                     // A partition counts as 4K-aligned only when its byte offset is an exact
                     // multiple of 4096. For example, 1048576 (1 MiB) leaves no remainder and
                     // passes. 32256 (63 × 512) leaves 3584 and fails. One misaligned partition is
