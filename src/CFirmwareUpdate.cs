@@ -391,8 +391,6 @@ namespace ObtaRa
             string usbAction = "";
             string isoAction = "";
 
-            int iOS = m_dashboard.getSystemInformation().m_bIs64Bit;
-
             html = html.Replace("<ICON/>", "triangle_up_blue.png");
             html = html.Replace("<OPTIONS_LINK/>", "javascript:window.external.NavHideFirmwareUpdateOptions();");
 			html = html.Replace("<OPTIONS/>", m_dashboard.getText("but_hide_options"));
@@ -618,8 +616,8 @@ namespace ObtaRa
         }
 
 		/// <summary>
-		/// The order of these values matters, because downloadFwThread compares against them as
-		/// ints passed through RunWorkerAsync.
+		/// The install methods: showDisclaimer picks the Proceed link by them, and downloadFwThread
+		/// the progress box by the one passed through RunWorkerAsync.
 		/// </summary>
 		private enum methods
 		{
@@ -764,7 +762,7 @@ namespace ObtaRa
 		        updateFwWorker.DoWork += new DoWorkEventHandler(downloadFwThread);
 		        updateFwWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(createUsb);
                 
-                updateFwWorker.RunWorkerAsync(2);
+                updateFwWorker.RunWorkerAsync(methods.usbDrive);
             }
         }
 
@@ -776,7 +774,7 @@ namespace ObtaRa
 		        updateFwWorker.DoWork += new DoWorkEventHandler(downloadFwThread);
 		        updateFwWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(createIso);
                 
-                updateFwWorker.RunWorkerAsync(3);
+                updateFwWorker.RunWorkerAsync(methods.isoFile);
             }
         }
 
@@ -788,7 +786,7 @@ namespace ObtaRa
                 updateFwWorker.DoWork += new DoWorkEventHandler(downloadFwThread);
                 updateFwWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(updateFw);
 
-                updateFwWorker.RunWorkerAsync(0);
+                updateFwWorker.RunWorkerAsync(methods.inWindows);
             }
         }
 		
@@ -800,7 +798,7 @@ namespace ObtaRa
                 updateFwWorker.DoWork += new DoWorkEventHandler(downloadFwThread);
                 updateFwWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(updateMedialess);
 
-                updateFwWorker.RunWorkerAsync(1);
+                updateFwWorker.RunWorkerAsync(methods.medialess);
             }
         }
 
@@ -813,14 +811,12 @@ namespace ObtaRa
 			Dashboard.new_firmware_item item = new Dashboard.new_firmware_item();
 			if (m_dashboard.getCurrentFirmwareList(ref item))
 				{
-					// The argument is the int passed to RunWorkerAsync and is compared against the
-					// methods enum. The callers pass inWindows=0, medialess=1, usbDrive=2 and
-					// isoFile=3. Any value other than 0, 1 or 3 falls through to the USB progress
-					// box.
-					int method = (int)e.Argument;
-					if ( method == (int)methods.inWindows || method == (int)methods.medialess )
+					// The argument is the method passed to RunWorkerAsync. Any method other than
+					// inWindows, medialess or isoFile falls through to the USB progress box.
+					methods method = (methods)e.Argument;
+					if ( method == methods.inWindows || method == methods.medialess )
 						showLightBox(mUpdateStatus.update_win);
-					else if ( method == (int)methods.isoFile )
+					else if ( method == methods.isoFile )
 						showLightBox(mUpdateStatus.create_iso);
 					else 
 						showLightBox(mUpdateStatus.create_usb);
@@ -982,13 +978,9 @@ namespace ObtaRa
             showLightBox(mUpdateStatus.create_usb_done);				
         }
 
-        /// <summary>
-        /// The parameters are typed object but are unboxed as int, so callers must pass boxed ints
-        /// or the cast throws.
-        /// </summary>
-        public void showProgressThread(object iStart, object iEnd)
+        public void showProgressThread(int iStart, int iEnd)
         {
-            for (int i = (int)iStart; i <= (int)iEnd; ++i)
+            for (int i = iStart; i <= iEnd; ++i)
             {
                 Thread.Sleep(60);
                 m_dashboard.getJavascriptInstance().updateProgressBarJS("ProgressSoFar", i, 1);
