@@ -4,7 +4,7 @@ using System.Threading;
 namespace ObtaRa
 {
     /// <summary>
-    /// Builds the secure-erase page and runs the erase either in Windows or by preparing a bootable
+    /// Builds the sanitize page and runs the sanitize either in Windows or by preparing a bootable
     /// USB stick, with disclaimers and a looping progress bar.
     /// </summary>
     public class CSanitize
@@ -137,7 +137,6 @@ namespace ObtaRa
             string strTemplate;
             int IsSystemDrive = 0;
             bool isDisabled = false;
-            int is64BitOS = m_dashboard.getSystemInformation().m_bIs64Bit;
             try
             {
                 // With no supported drive, only the USB page is shown.

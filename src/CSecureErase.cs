@@ -100,8 +100,8 @@ namespace ObtaRa
             }
 
             //nvme lite, but not OS 
-            if (m_dashboard.m_selected_device >= 0 && m_dashboard.m_device_list[m_dashboard.m_selected_device].dl.devType != 3
-                && (int)m_dashboard.getSystemInformation().win_version > 6)
+            if (m_dashboard.m_selected_device >= 0 && m_dashboard.m_device_list[m_dashboard.m_selected_device].dl.devType != (uint)CScanDevices.device_type.SELLETOR_SSD
+                && m_dashboard.getSystemInformation().win_version > EWinVersion.eWIN_SERVER_2012R2)
             {
                 strTmp = strTmp.Replace("<TITLE/>", m_dashboard.getText("secure_erase_na_byOS"));
                 strTmp = strTmp.Replace("<TITLE_NA/>", "");
@@ -180,8 +180,6 @@ namespace ObtaRa
 
             bool bIsUsbDisabled = false;
             int is_boot_system_drive = 0;
-            int is32bit = m_dashboard.getSystemInformation().m_bIs64Bit;
-            int iStep = 0;
             
             try
             {
