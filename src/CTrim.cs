@@ -111,7 +111,7 @@ namespace ObtaRa
                 isTrimEnable(false);
                 showTrimPanel();
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 m_dashboard.getErrorsInstance().show(-1);
             }
@@ -286,11 +286,11 @@ namespace ObtaRa
                 System.Threading.Thread worker = new System.Threading.Thread(() => manualTrimWorker_DoWork());
 
                 worker.Start();
-                System.Threading.Thread prtk = new System.Threading.Thread(() => progressTrimNow());
+                System.Threading.Thread progress = new System.Threading.Thread(() => progressTrimNow());
 
-                prtk.Start();
+                progress.Start();
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 m_dashboard.getErrorsInstance().show(-1);
                 return;
@@ -360,7 +360,7 @@ namespace ObtaRa
                 }
 
             }
-            catch (Exception exception)
+            catch (Exception)
             {
                 m_manual_trim = false;
                 m_dashboard.getErrorsInstance().show(-1);
@@ -415,7 +415,7 @@ namespace ObtaRa
                 else
                 {
                     m_dashboard.getErrorsInstance().show(-1);
-                    return; ;
+                    return;
                 }
 
                 string taskName = getAutomaticTrimTaskName(serialNum);
@@ -450,10 +450,6 @@ namespace ObtaRa
                 }
 
                 DateTime currTime = DateTime.Now;
-                int year = currTime.Year;
-                int month = currTime.Month;
-                int day = currTime.Day;
-                DateTime time = currTime;
 
                 // Refer to : http://msdn.microsoft.com/en-us/library/windows/desktop/aa446858(v=vs.85).aspx
                 switch (tempFrequency)
@@ -474,27 +470,25 @@ namespace ObtaRa
                     case frequency.weekly:
                         {
                             // Create a Weekly trigger.
-                            IWeeklyTrigger week = (IWeeklyTrigger)task.Triggers.Create(_TASK_TRIGGER_TYPE2.TASK_TRIGGER_WEEKLY);
-
-                            DateTime chTime = new DateTime(year, month, day, 0, 0, 0);
+                            IWeeklyTrigger weekly = (IWeeklyTrigger)task.Triggers.Create(_TASK_TRIGGER_TYPE2.TASK_TRIGGER_WEEKLY);
 
                             // DaysOfWeek is a bitmask: 1 = Sunday, 2 = Monday, 4 = Tuesday, and so
                             // on. Add bits to run on more days.
-                            week.DaysOfWeek = 1; // Sunday
+                            weekly.DaysOfWeek = 1; // Sunday
                             string ymdDate = currTime.ToString(YMD_FORMAT);
-                            week.StartBoundary = ymdDate + "T00:00:00";
-                            week.Enabled = true;
+                            weekly.StartBoundary = ymdDate + "T00:00:00";
+                            weekly.Enabled = true;
                         } break;
                     case frequency.monthly:
                         {
                             // Create a Monthly trigger.
-                            IMonthlyTrigger month1 = (IMonthlyTrigger)task.Triggers.Create(_TASK_TRIGGER_TYPE2.TASK_TRIGGER_MONTHLY);
+                            IMonthlyTrigger monthly = (IMonthlyTrigger)task.Triggers.Create(_TASK_TRIGGER_TYPE2.TASK_TRIGGER_MONTHLY);
                             // DaysOfMonth is a bitmask where bit 0 is day 1, so 1 runs on the
                             // first of each month.
-                            month1.DaysOfMonth = 1;
+                            monthly.DaysOfMonth = 1;
                             string ymdDate = currTime.ToString(YMD_FORMAT);
-                            month1.StartBoundary = ymdDate + "T00:00:00";
-                            month1.Enabled = true;
+                            monthly.StartBoundary = ymdDate + "T00:00:00";
+                            monthly.Enabled = true;
                         } break;
                 }
 
@@ -506,8 +500,7 @@ namespace ObtaRa
                 IActionCollection actionCollection = task.Actions;
 
                 // Create the action, specifying that it is an executable action.
-                _TASK_ACTION_TYPE pType = _TASK_ACTION_TYPE.TASK_ACTION_EXEC;
-                IAction action = actionCollection.Create(pType);
+                IAction action = actionCollection.Create(_TASK_ACTION_TYPE.TASK_ACTION_EXEC);
 
                 IExecAction execAction = action as IExecAction;
 
@@ -515,8 +508,7 @@ namespace ObtaRa
                 // separator.
                 execAction.Path = m_dashboard.getRegHelperInstance().GetInstallDirectory() + "ObtaRa.exe";
 
-                string folderPath = TASK_FOLDER_PATH;
-                ITaskFolder taskFolder = scheduleManager.GetFolder(folderPath);
+                ITaskFolder taskFolder = scheduleManager.GetFolder(TASK_FOLDER_PATH);
 
                 //task description
                 StringBuilder sb = new StringBuilder();
@@ -534,12 +526,10 @@ namespace ObtaRa
                 sb2.Append(" -SERIAL ").Append(serialNum);
                 execAction.Arguments = sb2.ToString();
 
-                string userName = Environment.UserName;
-
-                task.RegistrationInfo.Author = userName;
+                task.RegistrationInfo.Author = Environment.UserName;
 
                 // Register the task in the folder
-                IRegisteredTask registeredTask = taskFolder.RegisterTaskDefinition(taskName, task, ((int)(TaskScheduler._TASK_CREATION.TASK_CREATE_OR_UPDATE)), "SYSTEM",
+                IRegisteredTask registeredTask = taskFolder.RegisterTaskDefinition(taskName, task, (int)_TASK_CREATION.TASK_CREATE_OR_UPDATE, "SYSTEM",
                         null, _TASK_LOGON_TYPE.TASK_LOGON_NONE, null);
 
                 // The frequency and status keys are written only when the registered task reports
@@ -554,7 +544,7 @@ namespace ObtaRa
                     m_dashboard.getRegHelperInstance().SetValueKey(REG_KEY_SCHEDULE_TRIM_STATUS + serialNum, SCHEDULE_TRIM_ENABLED);
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 m_dashboard.getErrorsInstance().show(-1);
             }
@@ -595,7 +585,7 @@ namespace ObtaRa
 
         private void showTrimPanel()
         {
-            string t, result = "", volumeCount;
+            string result = "";
             string html = m_trim_win7_html;
             string serialNum = "";
             bool isTrimSupport = false;
