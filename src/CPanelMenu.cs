@@ -134,8 +134,6 @@ namespace ObtaRa
         {
             int iCount;
 
-            iCount = iSelected;
-
             //set default in subMenu
             for (iCount = iSelected; iCount < mToolsEnable.GetLength(1); iCount++)
             {
@@ -203,8 +201,8 @@ namespace ObtaRa
             string strRetValTitle;
             string strRetValButton;
 
-            string previousTargetCss;
-            string previousOnclickTarget;
+            string strItemHtml;
+            string strItemStyle;
 
             string strTitle = "";
             string strButton = "";
@@ -233,17 +231,17 @@ namespace ObtaRa
             for (int row = 0; row < row_max; row++)
             {
                 strRetValTitle = strTitle + (row + 1).ToString();
-                previousTargetCss = strPanelTitle;
-                previousOnclickTarget = strPanelTitleStyle;
+                strItemHtml = strPanelTitle;
+                strItemStyle = strPanelTitleStyle;
 
                 strRetVal = m_dashboard.getText(strRetValTitle);
-                strRetVal = previousTargetCss.Replace("<PANEL_TITLE/>", strRetVal);
+                strRetVal = strItemHtml.Replace("<PANEL_TITLE/>", strRetVal);
 
                 // The title uses the current top; each button then adds 28 px before placing
                 // itself, and each group adds 35 px more. For example, the first group's title
                 // sits at 0, its buttons at 28 and 56, and the next title at 91.
-                previousOnclickTarget = previousOnclickTarget.Replace("<TITLE_TOP/>", top.ToString());
-                strRetVal = strRetVal.Replace("<TITLE_STYLE/>", previousOnclickTarget);
+                strItemStyle = strItemStyle.Replace("<TITLE_TOP/>", top.ToString());
+                strRetVal = strRetVal.Replace("<TITLE_STYLE/>", strItemStyle);
 
                 strMenu += strRetVal;
 
@@ -257,29 +255,29 @@ namespace ObtaRa
                         
                         if (iSelected == item)
                         {
-                            previousTargetCss = strPanelButtonSelected;
-                            previousOnclickTarget = strPanelButtonSelectedStyle;
+                            strItemHtml = strPanelButtonSelected;
+                            strItemStyle = strPanelButtonSelectedStyle;
                         }
                         else if (pszMenuEnable[row, col] == true)
                         {
-                            previousTargetCss = strPanelButton;
+                            strItemHtml = strPanelButton;
                             // The link calls window.external.Nav<name>(), so each entry name must
                             // match a scripting method of that name on the host.
-                            previousTargetCss = previousTargetCss.Replace("<PANEL_BUTTON_LINK/>", "javascript:window.external.Nav" + pszMenu[row, col] + "()");
-                            previousOnclickTarget = strPanelButtonStyle;
+                            strItemHtml = strItemHtml.Replace("<PANEL_BUTTON_LINK/>", "javascript:window.external.Nav" + pszMenu[row, col] + "()");
+                            strItemStyle = strPanelButtonStyle;
                         }
                         else
                         {
-                            previousTargetCss = strPanelButtonDisabled;
-                            previousOnclickTarget = strPanelButtonDisabledStyle;
+                            strItemHtml = strPanelButtonDisabled;
+                            strItemStyle = strPanelButtonDisabledStyle;
                         }
 
                         top += 28;
-                        previousOnclickTarget = previousOnclickTarget.Replace("<BUTTON_TOP/>", top.ToString());
-                        previousTargetCss = previousTargetCss.Replace("<BUTTON_STYLE/>", previousOnclickTarget);
-                        previousTargetCss = previousTargetCss.Replace("<PANEL_BUTTON/>", strRetVal);
+                        strItemStyle = strItemStyle.Replace("<BUTTON_TOP/>", top.ToString());
+                        strItemHtml = strItemHtml.Replace("<BUTTON_STYLE/>", strItemStyle);
+                        strItemHtml = strItemHtml.Replace("<PANEL_BUTTON/>", strRetVal);
 
-                        strMenu += previousTargetCss;
+                        strMenu += strItemHtml;
                         item++;
                     }
                 }
