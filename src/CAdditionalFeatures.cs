@@ -28,7 +28,7 @@ namespace ObtaRa
          string html = m_dashboard.getCodeHelperInstance().ReadResource(m_resource_html);
 			string feature;
          // Read once so the feature markup and its tooltip follow the same answer.
-         bool selleTorDrive = m_dashboard.getSanMiddleInstance().IsDriveSED();
+         bool sedDrive = m_dashboard.getSanMiddleInstance().IsDriveSED();
 
          html = html.Replace("<TITLE/>", m_dashboard.getText("text_additional_features"));
 			html = html.Replace("<ADD_DESC/>", m_dashboard.getText("text_additional_features_desc"));
@@ -80,7 +80,7 @@ namespace ObtaRa
 			html = html.Replace ("<FEATURE_3/>", feature);
 
 			// Feature 4
-			if( selleTorDrive )
+			if( sedDrive )
 			{
 				feature = m_feature_html;
 				feature = feature.Replace ("<CLASS_TEXT/>", "additionalFeaturesText4");
@@ -112,7 +112,7 @@ namespace ObtaRa
          m_dashboard.getTooltipsInstance().createTooltip("AdditionalFeaturesButton3", "", m_dashboard.getText("tooltip_theft_recovery"), 100, -55);
 			// The same flag as above is used, so the tooltip is added only when the button 4
 			// element exists.
-			if( selleTorDrive )
+			if( sedDrive )
 			{
 				m_dashboard.getTooltipsInstance().createTooltip("AdditionalFeaturesButton4", "", m_dashboard.getText("tooltip_drive_security_before_install"), 100, -55);
 			}
