@@ -133,7 +133,6 @@ namespace ObtaRa
         {
             string key_value = "";
             object key;
-            string RegApplicationPath = "\"" + GetValueKey(RegInstallFolder) + RegApplicationApp + "\"";
             // OpenSubKey returns null when any key of the path is missing.
             RegistryKey autorunKeyCU = Registry.CurrentUser.OpenSubKey(RegRunOncePath, true);
             if (autorunKeyCU == null)

@@ -16,15 +16,10 @@ namespace ObtaRa
 			Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault(false);
 
-#pragma warning disable 219
-            AutomaticTrimWorker w;
-#pragma warning restore 219
-
             bool regular_operations = true;
             if (args.Length > 0)
             {
                 StringDictionary parsed_args = CommonUtils.parseArguments(args);
-                String appDir = Application.StartupPath;
                 if (parsed_args.ContainsKey("TRIM"))
                 {
                     String serialNumber = null;
@@ -46,7 +41,7 @@ namespace ObtaRa
 
                     // Trim mode never takes the mutex, so it can run alongside an open dashboard.
                     regular_operations = false;
-                    w = new AutomaticTrimWorker(modelName, serialNumber);
+                    new AutomaticTrimWorker(modelName, serialNumber);
                 }
 			}
             if (regular_operations)
