@@ -186,11 +186,11 @@ namespace ObtaRa
         }
 
         private delegate void createTooltipCallback(string divId, string title, string message,
-            int iX, int iY, string classes, string style, string smy, string sat);
+            int iX, int iY, string classes, string style, string sMy, string sAt);
         public void createTooltip(string divId, string title, string message,
-            int iX, int iY, string classes, string style, string smy, string sat)
+            int iX, int iY, string classes, string style, string sMy, string sAt)
         {
-            Object[] objArray = new Object[9] { divId, title, message, iX, iY, classes, style, smy, sat };
+            Object[] objArray = new Object[9] { divId, title, message, iX, iY, classes, style, sMy, sAt };
             m_dashboard.webBrowser1.Document.InvokeScript("createTooltip", objArray);
         }
 
@@ -421,10 +421,10 @@ namespace ObtaRa
         }
 
         public void createTooltipJS(string divId, string title, string message, int iX, int iY,
-            string classes, string style, string smy, string sat)
+            string classes, string style, string sMy, string sAt)
         {
             m_dashboard.Invoke(new createTooltipCallback(this.createTooltip),
-                new object[] { divId, title, message, iX, iY, classes, style, smy, sat });
+                new object[] { divId, title, message, iX, iY, classes, style, sMy, sAt });
         }
 
         /// <summary>
